@@ -1,0 +1,43 @@
+using UnityEngine;
+using DataSystem;
+using Utility.DataSystem;
+using Utility;
+using FairyGUI;
+using FairyGUI.Utils;
+using Main;
+using UISystem;
+using Fields;
+using FairyGUI.Dynamic;
+using DataSystem.WordUpdaters;
+using Utility.PoolSystem;
+using EquipmentSystem;
+using StatusSystem;
+using UnityEngine.Events;
+using Utility.RxSystem;
+using UnityEngine.SceneManagement;
+using Priority_Queue;
+using UnityEngine.UI;
+
+namespace UIPackage_Main
+{
+    /// <summary>
+    /// Button with a background image. Child 0 must be a GImage, or the cast throws during
+    /// construction.
+    /// </summary>
+    public class UI_Button_AttackInfo : GButton
+    {
+        public GImage m_Image_BG;
+        public const string URL = "ui://oky0ubd1vaul1c";
+        
+        public static UI_Button_AttackInfo CreateInstance()
+        {
+            return (UI_Button_AttackInfo)UIPackage.CreateObject("UIPackage_Main", "Button_AttackInfo");
+        }
+        
+        public override void ConstructFromXML(XML xml)
+        {
+            base.ConstructFromXML(xml);
+            m_Image_BG = (GImage)GetChildAt(0);
+        }
+    }
+}

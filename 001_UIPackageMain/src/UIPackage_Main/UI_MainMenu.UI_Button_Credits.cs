@@ -1,0 +1,51 @@
+using UnityEngine;
+using DataSystem;
+using Utility.DataSystem;
+using Utility;
+using FairyGUI;
+using FairyGUI.Utils;
+using Main;
+using UISystem;
+using Fields;
+using FairyGUI.Dynamic;
+using DataSystem.WordUpdaters;
+using Utility.PoolSystem;
+using EquipmentSystem;
+using StatusSystem;
+using UnityEngine.Events;
+using Utility.RxSystem;
+using UnityEngine.SceneManagement;
+using Priority_Queue;
+using UnityEngine.UI;
+
+namespace UIPackage_Main
+{
+    /// <summary>
+    /// Same layout as the other sub-item menu buttons, plus a UI_MainMenu_SubRightItem label at
+    /// child 2. The indices must match the package.
+    /// </summary>
+    public class UI_Button_Credits : GButton
+    {
+        public Controller m_Controller_SubItem;
+        public GButton m_Btn_ConcreteItem;
+        public UI_MainMenu_SubRightItem m_Label_Difficulty;
+        public Transition m_t0;
+        public Transition m_t1;
+        public const string URL = "ui://oky0ubd1rpvf9u7";
+        
+        public static UI_Button_Credits CreateInstance()
+        {
+            return (UI_Button_Credits)UIPackage.CreateObject("UIPackage_Main", "Button_Credits");
+        }
+        
+        public override void ConstructFromXML(XML xml)
+        {
+            base.ConstructFromXML(xml);
+            m_Controller_SubItem = GetControllerAt(1);
+            m_Btn_ConcreteItem = (GButton)GetChildAt(1);
+            m_Label_Difficulty = (UI_MainMenu_SubRightItem)GetChildAt(2);
+            m_t0 = GetTransitionAt(0);
+            m_t1 = GetTransitionAt(1);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Utility.BehaviourTree
+{
+    /// <summary>
+    /// Nodes with no children.
+    /// </summary>
+    public abstract class LeafNode : BTNode
+    {
+
+    }
+}
