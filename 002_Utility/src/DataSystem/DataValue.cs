@@ -227,6 +227,9 @@ namespace Utility.DataSystem
         /// </summary>
         public DataValue(float val) : this((decimal)val) { }
         public DataValue(double val) : this((decimal)val) { }
+        public DataValue(int? val) : this((decimal?)val) { }
+        public DataValue(float? val) : this((decimal?)val) { }
+        public DataValue(double? val) : this((decimal?)val) { }
         public DataValue(bool val)
         {
             this = default;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Utility.DataSystem.Attributes;
-using Utility.Text.Sheets;
 
 namespace Utility.DataSystem
 {
@@ -24,7 +23,7 @@ namespace Utility.DataSystem
             }
             public void EndContext(DataValue value)
             {
-                AppendLine("Value: " + value);
+                AppendLine("Value: " + value.ToString());
                 IndentLevel--;
             }
             public void EndContext()
@@ -42,7 +41,7 @@ namespace Utility.DataSystem
             public void EndQuery(FieldQuery query, DataValue value)
             {
                 IndentLevel--;
-                AppendLine("Value: " + value);
+                AppendLine("Value: " + value.ToString());
                 // The trace is flushed to the Unity console only when a result query closes at
                 // indent zero. Nested component queries, sources and events opened inside it add
                 // to the same text instead of logging on their own.
@@ -50,7 +49,7 @@ namespace Utility.DataSystem
             }
             public void InitValue(DataValue value)
             {
-                if (value.HasValue) AppendLine("InitValue: " + value);
+                if (value.HasValue) AppendLine("InitValue: " + value.ToString());
             }
             public void StartSource(IFieldSource source)
             {
@@ -60,7 +59,7 @@ namespace Utility.DataSystem
             public void EndSource(IFieldSource source, DataValue value, bool discard = false)
             {
                 if (discard) AppendLine("Discard");
-                else AppendLine("Value: " + value);
+                else AppendLine("Value: " + value.ToString());
                 IndentLevel--;
             }
             public void FromCache()

@@ -139,7 +139,7 @@ namespace Utility.DataSystem
             if (!componentsDict.TryGetValue(composition, out var result))
             {
                 result = ((FieldComponents[])Enum.GetValues(typeof(FieldComponents)))
-                    .Where(component => composition.ContainsComponent(component)).ToArray();
+                    .Distinct().Where(component => composition.ContainsComponent(component)).ToArray();
 
                 componentsDict[composition] = result;
             }

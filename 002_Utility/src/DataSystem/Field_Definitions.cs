@@ -25,6 +25,11 @@ namespace Utility.DataSystem
         Overrideable = Base | Override,
         [FieldCompositionAttribute(new Type[] { typeof(decimal) })]
         ComplexNumber = Base | BaseOverride | Override | AdditionalRatio | AdditionalFixed | IndieMultiplier | IndieAdditional,
+        /// <summary>
+        /// A value that is set: a base value and an override.
+        /// </summary>
+        [FieldCompositionAttribute(new Type[] { typeof(decimal), typeof(bool), typeof(string), typeof(Enum) })]
+        Set = Overrideable,
     }
 
     /// <summary>
@@ -44,6 +49,16 @@ namespace Utility.DataSystem
         [FieldComponent("/独立系数", combineType = CombineTypes.Multiply)]      IndieMultiplier,
         [FieldComponent("/独立附加值", combineType = CombineTypes.Add)]         IndieAdditional,
         [FieldComponent("/结果值")] Result,
+
+        /// <summary>
+        /// Other names in use: a setting answers its own values as the base component (None,
+        /// Normal, Core), and a value is read as the result (Default, All).
+        /// </summary>
+        None = Base,
+        Normal = Base,
+        Core = Base,
+        Default = Result,
+        All = Result,
     }
 
     public enum CombineTypes
