@@ -4,7 +4,6 @@ using UnityEngine;
 using UISystem;
 using Utility.FSM;
 using Utility;
-using Save;
 
 public static class FSM_Main
 {
@@ -310,7 +309,7 @@ public static class FSM_Main
                         // Going to the main menu saves, and returns true. The actual move to the
                         // menu is then left to the Game state's handler, depending on how the
                         // framework passes handled signals upward.
-                        Save.SaveCenter.SaveGame();
+                        SaveCenter.SaveGame();
                         return true;
                 }
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Utility.Random;
 using Utility.DataSystem;
-using Utility.DataSystem.Parsing;
 using Utility.PoolSystem;
 using UnityEngine;
 using Fields;

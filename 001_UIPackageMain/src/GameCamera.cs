@@ -3,7 +3,6 @@ using FairyGUI;
 using UnityEngine;
 using Utility.Math;
 using TerrainSystem;
-using UnityEngine.EventSystems;
 using Utility;
 
 /// <summary>

@@ -5,11 +5,9 @@ using Newtonsoft.Json;
 using System.Runtime.Serialization;
 using TerrainSystem;
 using StatusSystem;
-using Collections.ReadOnly;
 using Fields;
 using Utility;
 using Utility.DataSystem;
-using Utility.Fields;
 using Utility.Random;
 
 /// <summary>

@@ -8,6 +8,7 @@ using TerrainSystem;
 using DataSystem;
 using Utility.DataSystem;
 using Utility.PoolSystem;
+using PoolSystem = Utility.PoolSystem;
 using Utility.Random;
 using MonsterSystem;
 using CombatSystem;

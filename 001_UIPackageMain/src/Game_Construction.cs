@@ -5,7 +5,7 @@ using BuildingSystem;
 using DataSystem;
 using EquipmentSystem;
 using FairyGUI;
-using FSM_Main;
+using static FSM_Main;
 using Fields;
 using Newtonsoft.Json;
 using SystemPluginSystem;

@@ -6,7 +6,7 @@ using UnityEngine;
 using UISystem;
 using Utility;
 using Utility.DataSystem;
-using Main;
+using static Main;
 using BuildingSystem;
 using UIPackage_Main;
 using DataSystem;

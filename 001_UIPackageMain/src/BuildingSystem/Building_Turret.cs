@@ -3,7 +3,7 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using BuildingSystem.TerrainSystem;
+using TerrainSystem;
 using DataSystem;
 using Fields;
 using Utility;

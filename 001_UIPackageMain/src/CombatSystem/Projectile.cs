@@ -2,7 +2,6 @@ using MonsterSystem;
 using UnityEngine;
 using Utility;
 using Utility.PoolSystem;
-using UnityEngine.Serialization;
 using BuildingSystem;
 using DataSystem;
 using Utility.Random;

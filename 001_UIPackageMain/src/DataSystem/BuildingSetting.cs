@@ -1,8 +1,6 @@
 using Utility.DataSystem;
 using UnityEngine;
-using Utility.Rendering;
 using System;
-using Utility.ObjectPool;
 using System.Linq;
 using Newtonsoft.Json;
 using Utility;

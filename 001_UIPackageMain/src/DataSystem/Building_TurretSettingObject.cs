@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using BuildingSystem;
 using UnityEngine;
-using Utility.BufferSystem.Extensions;
 using Utility.DataSystem;
 
 namespace DataSystem

@@ -7,7 +7,6 @@ using MonsterSystem;
 using Newtonsoft.Json;
 using UnityEngine;
 using Utility;
-using Utility.BufferSystem.Extensions;
 using Utility.DataSystem;
 using Utility.PoolSystem;
 using Utility.Random;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DataSystem;
-using EffectorSystem;
 using BuildingSystem;
 using MonsterSystem;
 using Utility.DataSystem;

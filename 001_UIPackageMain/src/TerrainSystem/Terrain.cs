@@ -5,13 +5,10 @@ using BuildingSystem;
 using DataSystem;
 using UnityEngine;
 using Utility;
-using Utility.Algorithm;
 using Utility.DataSystem;
-using Utility.IOSystem;
 using Utility.Math;
 using Utility.PoolSystem;
 using Utility.Random;
-using static Utility.Graphic.MeshGeneratorLibrary;
 using Tile_TerrainLayers = DataSystem.TileSetting.TerrainLayers;
 
 namespace TerrainSystem

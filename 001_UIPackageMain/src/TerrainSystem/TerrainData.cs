@@ -11,7 +11,7 @@ using Utility.DataStructure;
 using Utility.Math;
 using Utility.PoolSystem;
 
-using static Fields;
+using Fields;
 
 namespace TerrainSystem
 {

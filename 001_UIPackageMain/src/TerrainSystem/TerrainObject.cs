@@ -16,7 +16,6 @@ using Vector2 = UnityEngine.Vector2;
 using Vector2Int = UnityEngine.Vector2Int;
 using Vector3 = UnityEngine.Vector3;
 using Component = UnityEngine.Component;
-using ARK;
 
 namespace TerrainSystem
 {

@@ -6,19 +6,14 @@ using System.Collections.Generic;
 using FairyGUI;
 using FairyGUI.Utils;
 using System.Linq;
-using Main;
+using static Main;
 using UISystem;
 using Fields;
-using FairyGUI.Dynamic;
-using DataSystem.WordUpdaters;
 using Utility.PoolSystem;
 using EquipmentSystem;
 using StatusSystem;
 using UnityEngine.Events;
-using Utility.RxSystem;
-using UnityEngine.SceneManagement;
 using Priority_Queue;
-using UnityEngine.UI;
 using MonsterSystem;
 
 namespace UIPackage_Main

@@ -3,7 +3,6 @@ using FairyGUI.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UINTF;
 using UnityEngine;
 using Utility;
 using UIPackage_Main;

@@ -6,7 +6,6 @@ using FairyGUI.Utils;
 using Fields;
 using UISystem;
 using UnityEngine;
-using Utility.ExtensionMethods;
 
 namespace UIPackage_Main
 {

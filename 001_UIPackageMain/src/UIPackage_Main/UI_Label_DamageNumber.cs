@@ -5,7 +5,6 @@ using FairyGUI.Utils;
 using MonsterSystem;
 using UISystem;
 using UnityEngine;
-using Utility.ExtensionMethods;
 
 namespace UIPackage_Main
 {

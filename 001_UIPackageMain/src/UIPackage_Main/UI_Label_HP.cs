@@ -3,7 +3,6 @@ using FairyGUI.Utils;
 using MonsterSystem;
 using UISystem;
 using UnityEngine;
-using Utility.ExtensionMethods;
 
 namespace UIPackage_Main
 { 

@@ -3,7 +3,6 @@ using FairyGUI;
 using FairyGUI.Utils;
 using UISystem;
 using UnityEngine;
-using Utility.ExtensionMethods;
 
 namespace UIPackage_Main
 {

@@ -4,19 +4,14 @@ using Utility.DataSystem;
 using Utility;
 using FairyGUI;
 using FairyGUI.Utils;
-using Main;
+using static Main;
 using UISystem;
 using Fields;
-using FairyGUI.Dynamic;
-using DataSystem.WordUpdaters;
 using Utility.PoolSystem;
 using EquipmentSystem;
 using StatusSystem;
 using UnityEngine.Events;
-using Utility.RxSystem;
-using UnityEngine.SceneManagement;
 using Priority_Queue;
-using UnityEngine.UI;
 
 namespace UIPackage_Main
 {

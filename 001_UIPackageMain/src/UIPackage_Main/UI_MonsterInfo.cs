@@ -6,7 +6,6 @@ using Fields;
 using MonsterSystem;
 using UISystem;
 using UnityEngine;
-using Utility.ExtensionMethods;
 
 namespace UIPackage_Main
 {

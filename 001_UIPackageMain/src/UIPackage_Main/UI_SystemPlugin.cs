@@ -1,15 +1,12 @@
 using BuildingSystem;
 using DataSystem;
 using FairyGUI;
-using FSM_Main;
-using LanguageSystem;
+using static FSM_Main;
 using SystemPluginSystem;
 using UISystem;
 using UnityEngine;
-using UnityHFSM;
 using Utility;
 using Utility.DataSystem;
-using Utility.FairyGUISystem;
 using Vector2 = UnityEngine.Vector2;
 
 namespace UIPackage_Main

@@ -1,9 +1,7 @@
 using FairyGUI;
-using LanguageSystem;
 using DataSystem;
 using UISystem;
 using UnityEngine;
-using Utility.FairyGUISystem;
 
 namespace UIPackage_Main
 {

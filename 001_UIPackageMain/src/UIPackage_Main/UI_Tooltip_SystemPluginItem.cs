@@ -1,14 +1,11 @@
 using BuildingSystem;
 using FairyGUI;
-using FSM_Main;
-using LanguageSystem;
+using static FSM_Main;
 using SystemPluginSystem;
 using DataSystem;
 using UISystem;
 using UnityEngine;
-using UnityHFSM;
 using Utility;
-using Utility.FairyGUISystem;
 using Vector2 = UnityEngine.Vector2;
 
 namespace UIPackage_Main

@@ -6,8 +6,6 @@ using System.Globalization;
 using UISystem;
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityHFSM;
-using Utility.FairyGUISystem;
 using Utility.PoolSystem;
 
 namespace UIPackage_Main

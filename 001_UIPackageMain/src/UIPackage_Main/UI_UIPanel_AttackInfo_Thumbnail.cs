@@ -1,10 +1,8 @@
 using FairyGUI;
-using FSM_Main;
+using static FSM_Main;
 using UISystem;
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityHFSM;
-using Utility.FairyGUISystem;
 
 namespace UIPackage_Main
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Fields;
-using FSM_Main;
+using static FSM_Main;
 using UISystem;
 using Utility;
 using FairyGUI;

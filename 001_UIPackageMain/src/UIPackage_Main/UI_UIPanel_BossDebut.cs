@@ -1,4 +1,4 @@
-using FSM_Main;
+using static FSM_Main;
 using FairyGUI;
 using FairyGUI.Utils;
 

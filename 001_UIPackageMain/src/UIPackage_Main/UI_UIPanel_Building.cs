@@ -1,6 +1,6 @@
 using System.Linq;
 using Fields;
-using FSM_Main;
+using static FSM_Main;
 using UISystem;
 using Utility;
 using DataSystem;

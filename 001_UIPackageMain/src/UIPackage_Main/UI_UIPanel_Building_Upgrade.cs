@@ -3,7 +3,6 @@ namespace UIPackage_Main;
 using UnityEngine;
 using FairyGUI;
 using FairyGUI.Utils;
-using Utility.UI;
 using DataSystem;
 using UISystem;
 using BuildingSystem;

@@ -6,7 +6,6 @@ using FairyGUI;
 using FairyGUI.Utils;
 using DataSystem;
 using UISystem;
-using Game_UI;
 
 using Utility.DataSystem;
 

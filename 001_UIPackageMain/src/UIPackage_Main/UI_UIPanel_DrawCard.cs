@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using DataSystem;
 using UISystem;
 using Utility;
-using Game_UI;
 
 /// <summary>
 /// Supply card screen: flipping, selecting and taking cards, with hover highlights driven through

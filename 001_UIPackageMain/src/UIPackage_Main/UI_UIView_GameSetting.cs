@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 
-using Cysharp.Text;
 
 using FairyGUI;
 using UnityEngine;
 using Utility.DataSystem;
-using Utility.DebugSystem;
 
-using static Box_Blocked.Box_Character_Blocked;
 using static Main;
 
 namespace UIPackage_Main

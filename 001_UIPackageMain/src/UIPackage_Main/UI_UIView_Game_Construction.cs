@@ -9,9 +9,8 @@ using BuildingSystem;
 using Utility.PoolSystem;
 using UnityEngine;
 using UISystem;
-using FSM_Main;
+using static FSM_Main;
 using Fields;
-using TalentSystem;
 
 namespace UIPackage_Main
 {

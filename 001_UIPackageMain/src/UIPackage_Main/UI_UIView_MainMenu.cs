@@ -1,7 +1,6 @@
 using FairyGUI;
 using FairyGUI.Utils;
 using UnityEngine;
-using Utility.TimeSystem;
 using UnityEngine.Events;
 using System;
 using DataSystem;

@@ -11,11 +11,9 @@ using Utility.DataSystem;
 using Utility.PoolSystem;
 using BuildingSystem;
 using CombatSystem;
-using CraftSystem;
-using FSM_Main;
-using FSM_Main.State_Game_Construction;
+using static FSM_Main;
+using static FSM_Main.State_Game_Construction;
 using MonsterSystem;
-using SFB;
 using Statistics;
 
 namespace UISystem
