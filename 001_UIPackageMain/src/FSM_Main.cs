@@ -453,7 +453,7 @@ public static class FSM_Main
                     switch (s)
                     {
                         case Signals.Success:
-                            agent.ExitState(null);
+                            agent.ExitState();
                             return true;
 
                         case Signals.DrawCard:
@@ -492,7 +492,7 @@ public static class FSM_Main
                             return true;
 
                         case Signals.Success:
-                            agent.ExitState(null);
+                            agent.ExitState();
                             return true;
 
                         // A click that selects another building refreshes the panel without
@@ -554,7 +554,7 @@ public static class FSM_Main
                                 {
                                     //auto cancel building when there is no building item left
                                     agent.ConsumeSignal();
-                                    agent.ExitState(null);
+                                    agent.ExitState();
                                 }
                             }
                             return true;
@@ -587,7 +587,7 @@ public static class FSM_Main
                     {
                         case Signals.ToggleRemove:
                             agent.ConsumeSignal();
-                            agent.ExitState(null);
+                            agent.ExitState();
                             return true;
 
                         case Signals.ClickedOnScene:

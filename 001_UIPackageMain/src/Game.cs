@@ -15,6 +15,7 @@ using MonsterSystem;
 using EquipmentSystem;
 using SystemPluginSystem;
 using StatusSystem;
+using Utility;
 
 public class Game : IDataFieldContextOwner
 {
@@ -116,7 +117,7 @@ public class Game : IDataFieldContextOwner
                         LevelSetting level = Main.Game.Data.LevelSetting;
                         if (level != null)
                         {
-                            MonsterSetting monsterSetting = level.MonsterType == LevelSetting.MonsterTypes.Group ?
+                            MonsterSetting monsterSetting = level.MonsterType == LevelSetting.MonsterTyps.Normal ?
                                                             level.MonsterSettings.LastOrDefault() : level.MonsterSetting;
                             // This spawns a real monster only to read its max HP after all
                             // modifiers, then despawns it again. For a group level, the last

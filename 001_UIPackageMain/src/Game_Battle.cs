@@ -61,7 +61,7 @@ public class Game_Battle
     /// <summary>
     /// 防御核心引用
     /// </summary>
-    public PoolSystem.UPRef<Building> Building_Core => Terrain.Data.BuildingRefs_Core?.FirstOrDefault();
+    public PoolSystem.UPRef<Building> Building_Core => Terrain.Data.BuildingRefs_Core?.FirstOrDefault() ?? default;
 
     /// <summary>
     /// 建筑引用
@@ -221,7 +221,7 @@ public class Game_Battle
             prefab: prefab,
             attacker: attacker,
             target: target,
-            shootPoint: attacker.AttackSpawnPoint,
+            position: attacker.AttackSpawnPoint,
             damage: damage,
             vfxSetting: vfxSetting
             );

@@ -688,7 +688,7 @@ public class Game_Construction
     /// 尝试在鼠标指向拆除所有可拆除的物件
     /// </summary>
     /// <returns></returns>
-    public bool TryRemove(bool returnItem)
+    public bool TryRemove(bool returnItem = true)
     {
         if (MouseCoord == null) { return false; }
         Vector2Int coord = MouseCoord.Value;
@@ -736,7 +736,7 @@ public class Game_Construction
         return false;
     }
 
-    public bool TryRemoveBuilding(UPRef<Building> buildingRef, bool returnItem)
+    public bool TryRemoveBuilding(UPRef<Building> buildingRef, bool returnItem = true)
     {
         Building building = buildingRef.Component;
         if (building)

@@ -6,7 +6,6 @@ using UnityEngine;
 using UISystem;
 using Utility;
 using Utility.DataSystem;
-using static Main;
 using BuildingSystem;
 using UIPackage_Main;
 using DataSystem;
@@ -405,6 +404,10 @@ public struct KeyConfig
     public bool _Alt;
     public bool _Shift;
     public int _PressMode;// 按下模式。0触发一次，1持续触发
+    public static class PressMode
+    {
+        public const int Hold = 1;
+    }
     public override string ToString()
     {
         // This reuses the manager's shared builder, so the result must be taken as a string before

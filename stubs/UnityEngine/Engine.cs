@@ -156,6 +156,7 @@ namespace UnityEngine
             foreach (var g in all)
                 foreach (var c in g.m_Components.ToArray())
                     if (c is MonoBehaviour mb && mb.m_Awoken && !mb.m_Destroyed) mb.Send(MonoBehaviour.Message.OnDestroy);
+            root.m_ActiveSelf = false;
             var t = root.transform;
             t.m_Parent?.m_Children.Remove(t);
             t.m_Parent = null;

@@ -342,6 +342,7 @@ namespace UnityEngine
                     TypeNameHandling = TypeNameHandling.None,
                 };
                 serializer.Converters.Add(new ReferenceConverter());
+                serializer.Converters.Add(new VectorConverter());
                 serializer.Error += (sender, e) =>
                 {
                     if (e.CurrentObject != e.ErrorContext.OriginalObject) return;
@@ -461,6 +462,27 @@ namespace UnityEngine
                 Debug.LogWarning($"Resources: {reader.Path}: a {objectType.Name} is written as an asset path.");
                 reader.Skip();
                 return null;
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
+        }
+
+        // Vectors and colours in asset files may also be written as arrays: [x, y, z], [r, g, b, a].
+        sealed class VectorConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) =>
+                objectType == typeof(Vector2) || objectType == typeof(Vector3) || objectType == typeof(Vector2Int) || objectType == typeof(Color);
+            public override bool CanWrite => false;
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                var token = JToken.Load(reader);
+                if (!(token is JArray a)) return token.Type == JTokenType.Null ? Activator.CreateInstance(objectType) : token.ToObject(objectType);
+                float F(int i, float otherwise = 0f) => i < a.Count ? (float)a[i] : otherwise;
+                if (objectType == typeof(Vector2)) return new Vector2(F(0), F(1));
+                if (objectType == typeof(Vector3)) return new Vector3(F(0), F(1), F(2));
+                if (objectType == typeof(Vector2Int)) return new Vector2Int((int)F(0), (int)F(1));
+                return new Color(F(0), F(1), F(2), F(3, 1f));
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();

@@ -14,6 +14,7 @@ using Utility.DataSystem;
 using Utility.Math;
 using Utility.PoolSystem;
 using static Fields.Events_UI;
+using Fields;
 
 namespace BuildingSystem
 {
@@ -163,9 +164,8 @@ namespace BuildingSystem
             {
                 ConstructionTipManager.Inst.ShowRedCrossTip(terrain, coord, UPRef);
 
-                // The building goes onto the terrain disabled and is marked as newly added, and
-                // the place effect plays only when the add succeeds.
-                var success = terrain.Data.TryAddBuilding(coord.Value, UPRef, addToNewBuildables: true, placeSelfSusIfTerrainSus: true, setDisabled: true);
+                // The place effect plays only when the add succeeds.
+                var success = terrain.Data.TryAddBuilding(coord.Value, UPRef);
                 if(success)
                 {
                     SpawnVFXPlace();
@@ -639,7 +639,7 @@ namespace BuildingSystem
         private void OnCreate_Graphic()
         {
             isTurret = Setting.BuildingType == BuildingSetting.BuildingTypes.Turret &&
-                       (Setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.NormalTurret ||
+                       (Setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.BaseTurret ||
                         Setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.SynthesisTurret);
         }
         private void OnSpawn_Graphic()

@@ -22,9 +22,7 @@ namespace BuildingSystem
             {
                 switch (LevelSetting.Category)
                 {
-                    case LevelSetting.Categories.Empty:
-                        break;
-                    case LevelSetting.Categories.Normal:
+                    case LevelSetting.Categorys.Standard:
                         game.Battle.SpawnMonster(
                             MonsterSetting,
                             Coord, default);
@@ -32,7 +30,7 @@ namespace BuildingSystem
                     default:
                         break;
                 }
-                // The flag is set even for empty or unknown level categories, so a skipped battle
+                // The flag is set even for other level categories, so a skipped battle
                 // does not spawn later.
                 SpawnIsDone = true;
             }

@@ -350,9 +350,9 @@ namespace BuildingSystem
             {
                 if (offset == Vector2Int.zero) continue;
                 var coord = offset + Coord;
-                // An empty tile, or a building without turret settings, counts as NormalTurret.
+                // An empty tile, or a building without turret settings, counts as Others.
                 // Only base and synthesis turrets are counted.
-                var turretType = terrain.Data.GetBuilding(coord).Component?.Setting?.TurretSetting?.TurretType ?? Building_TurretSetting.TurretTypes.NormalTurret;
+                var turretType = terrain.Data.GetBuilding(coord).Component?.Setting?.TurretSetting?.TurretType ?? Building_TurretSetting.TurretTypes.Others;
                 if (turretType == Building_TurretSetting.TurretTypes.BaseTurret || turretType == Building_TurretSetting.TurretTypes.SynthesisTurret)
                     count++;
             }

@@ -62,7 +62,7 @@ namespace CombatSystem {
         private void InitDepartureDirection() {
 
             if (VfxSetting != null) {
-                var degreeOffset = VfxSetting.ProjectileDepartureAngleType == BuildingVFXSetting.ProjectileAngleTypes.Constant ? VfxSetting.ProjectileDepartureAngle
+                var degreeOffset = VfxSetting.ProjectileDepartureAngleType == BuildingVFXSetting.ProjectileDepartureAngleTypes.Constant ? VfxSetting.ProjectileDepartureAngle
                     : Main.Game.Rnd.GetVector3(VfxSetting.ProjectileDepartureAngle_From, VfxSetting.ProjectileDepartureAngle_To);
 
                 var initialDirection = Attacker.ModelTransform.forward;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Utility.DataSystem;
 using System;
+using Utility;
 
 namespace DataSystem
 {

@@ -66,7 +66,7 @@ namespace DataSystem
         [Flags]
         public enum BuildingTypes
         {
-            Turret, Spawner, Core, Teleporter, Others
+            Turret, Spawner, Core, Teleporter, Others, None, Discard
         }
 
         public enum RemoveTypes

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Utility.DataSystem;
 using UnityEngine;
 using System.Collections.ObjectModel;
+using Utility;
 
 namespace DataSystem
 {

@@ -84,7 +84,8 @@ namespace DataSystem
             Instant,//立刻作用，作用1次结束
             CountDown,//作用X编号后结束
             LevelRange,//编号从一个范围到另一个范围
-            Infinite//一直作用下去
+            Infinite,//一直作用下去
+            Invalid,//已失效
         }
 
         public EffectTimeTypes EffectTimeType_1 => this.SettingObject.effectTimeType_1;

@@ -4,6 +4,7 @@ using UnityEngine;
 using Utility.DataSystem;
 using Utility.Math;
 using Utility.Serializable;
+using Utility;
 
 namespace DataSystem
 {

@@ -327,7 +327,7 @@ namespace EquipmentSystem
                                        .Where(a =>
                                                   a.turret != null &&
                                                   a.turret.TurretSetting.TurretType ==
-                                                  Building_TurretSetting.TurretTypes.Base &&
+                                                  Building_TurretSetting.TurretTypes.BaseTurret &&
                                                   a.turret.HasUpgrade &&
                                                   !game.Construction.craftBuffer_OnTerrain
                                                        .Contains(a.turret))

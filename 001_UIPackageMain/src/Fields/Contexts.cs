@@ -237,8 +237,16 @@ namespace Fields
     }
 
     /// <summary>
+    /// Context flags compared as plain ints.
+    /// </summary>
+    public static class FieldContextFlags
+    {
+        public const int Others = 1 << 6;
+    }
+
+    /// <summary>
     /// Every named member is a single distinct bit, so several kinds can be combined with | in the
-    /// AllowedContextFlags attributes. Value 1 &lt;&lt; 6 is not assigned here. A new kind needs a
+    /// AllowedContextFlags attributes. Value 1 &lt;&lt; 6 is FieldContextFlags.Others. A new kind needs a
     /// fresh bit that no member already uses.
     /// </summary>
     [Flags]
@@ -499,6 +507,10 @@ namespace Fields
         UI_OnClickSpawnerCard,
         [Utility.DataSystem.Attributes.Event("获得塔时")]
         UI_OnGainTurret,
+        [Utility.DataSystem.Attributes.Event("出怪口全部连通时")]
+        OnSpawnerConnect,
+        [Utility.DataSystem.Attributes.Event("出怪口未全部连通时")]
+        OnSpawnerDisconnect,
     }
 
 

@@ -1089,7 +1089,7 @@ namespace MonsterSystem
 							decimal level = parameters[3].AsNumber();
 							// Turrets within the given tile range receive the status with this
 							// monster as its source.
-							IList<BuildingSystem.Building_Turret> turrets = game.Terrain.Data.GetTurretsInRange(monster.Coord, range);
+							IEnumerable<BuildingSystem.Building_Turret> turrets = game.Terrain.Data.GetTurretsInRange(monster.Coord, range);
 							foreach (var turret in turrets)
 							{
 								turret.StatusStorage.Add(status, time, level, monster);

@@ -8,6 +8,13 @@ namespace Statistics
 		public int count_placed;
 		public bool hasMet;
 	}
+
+	/// <summary>
+	/// Statistics for one tile group setting; nothing is recorded for tile groups yet.
+	/// </summary>
+	public struct Statistics_PerTileGroup
+	{
+	}
 	
 	public struct Statistics_PerEquipment
 	{

@@ -151,7 +151,7 @@ namespace TerrainSystem
             Rotation4 rot = new();
             var building = terrain.Data.GetBuilding(coord).Component;
             //绘制默认路
-            if (building == null || building.Setting.RoadDrawType == RoadDrawTypes.DefaultRoad)
+            if (building == null || building.Setting.RoadDrawType == RoadDrawTypes.Standard)
             {
                 // A connect count of 0 or 1, such as a path with a single node, gets no prefab,
                 // and Spawn then skips that cell.

@@ -8,6 +8,7 @@ using Utility;
 using Utility.DataSystem;
 using Utility.Math;
 using Utility.PoolSystem;
+using static Utility.PoolSystem.UPRef;
 using Utility.Random;
 using Tile_TerrainLayers = DataSystem.TileSetting.TerrainLayers;
 

@@ -10,6 +10,7 @@ using Utility;
 using Utility.DataStructure;
 using Utility.Math;
 using Utility.PoolSystem;
+using static Utility.PoolSystem.UPRef;
 
 using Fields;
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using FairyGUI;
 using FairyGUI.Utils;
 using System.Linq;
-using static Main;
 using UISystem;
 using Fields;
 using Utility.PoolSystem;
@@ -86,14 +85,14 @@ namespace UIPackage_Main
         private Monster monsterBossOrElite;
         private bool isHPBarInit;
         /// <summary>
-        /// Only the first monster in Game.Battle.Monsters is taken, and it is kept until OnExit
+        /// Only the first monster in Main.Game.Battle.Monsters is taken, and it is kept until OnExit
         /// clears it. While no monster exists yet, the lookup runs again on every update.
         /// </summary>
         private void FindBossOrElite()
         {
             if (monsterBossOrElite == null)
             {
-                monsterBossOrElite = Game.Battle.Monsters?.FirstOrDefault();
+                monsterBossOrElite = Main.Game.Battle.Monsters?.FirstOrDefault();
                 if (monsterBossOrElite != null)
                 {
                     isHPBarInit = true;

@@ -5,7 +5,6 @@ using Utility;
 using FairyGUI;
 using FairyGUI.Utils;
 using System.Linq;
-using static Main;
 using UISystem;
 using Fields;
 using Utility.PoolSystem;
@@ -59,7 +58,7 @@ namespace UIPackage_Main
         {
             if (monsterBossOrElite == null)
             {
-                monsterBossOrElite = Game.Battle.Monsters?.FirstOrDefault();
+                monsterBossOrElite = Main.Game.Battle.Monsters?.FirstOrDefault();
                 if (monsterBossOrElite != null)
                 {
                     TextSetting text = null;

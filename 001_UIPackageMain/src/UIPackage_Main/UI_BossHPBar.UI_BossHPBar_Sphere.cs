@@ -5,7 +5,6 @@ using Utility;
 using FairyGUI;
 using FairyGUI.Utils;
 using System.Linq;
-using static Main;
 using UISystem;
 using Fields;
 using Utility.PoolSystem;
@@ -57,7 +56,7 @@ namespace UIPackage_Main
         {
             if (monsterBossOrElite == null)
             {
-                monsterBossOrElite = Game.Battle.Monsters?.FirstOrDefault();
+                monsterBossOrElite = Main.Game.Battle.Monsters?.FirstOrDefault();
                 if (monsterBossOrElite != null)
                 {
                     isHPBarInit = true;
@@ -78,7 +77,7 @@ namespace UIPackage_Main
 
                 // The countdown is clamped to the range 0 to 25. At Battle.Time 7.6 it is 17.4,
                 // shown as "17" by "N0". Past 25 seconds it stays at 0.
-                var countDown = Mathf.Clamp(25f - Game.Battle.Time, 0, 25);
+                var countDown = Mathf.Clamp(25f - Main.Game.Battle.Time, 0, 25);
                 
                 m_TextField_CountDown.SetVar("count", countDown.ToString("N0")).FlushVars();
                 // "N2" keeps two decimals, so 1.5 shows as "1.50". Both fields fill a template

@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Utility;
 using UIPackage_Main;
+using Fields;
 
 namespace UIPackage_Main
 {

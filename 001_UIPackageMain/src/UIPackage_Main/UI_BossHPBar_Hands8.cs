@@ -5,6 +5,7 @@ using System.Linq;
 using UIPackage_Main;
 using UnityEngine;
 using Utility;
+using Fields;
 
 namespace UIPackage_Main
 {

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using UISystem;
 using UnityEngine;
+using static DataSystem.BuildingSetting;
 
 namespace UIPackage_Main
 {
@@ -117,10 +118,10 @@ namespace UIPackage_Main
                         TryGetValue(item.SettingName, out textSetting);
                     m_Label_Name.text = textSetting?.ShowName ?? item.SettingName;
                     m_Label_Desc.text = textSetting?.Description_Effect ?? item.SettingName + "_Description";
-                    // Ground and platform cards are disabled while the active player cannot place
+                    // Ground and platform cards are disabled while the game forbids placing
                     // tile groups; a missing value counts as false.
                     enabled = !Main.Game.Context.GetValue(
-                        F_Game.Game_CannotPlaceTileGroup, P.PlayerActive)
+                        F_Game.Game_CannotPlaceTileGroup)
                         .AsBool(false);
                     break;
                 case Item.Categorys.Building:

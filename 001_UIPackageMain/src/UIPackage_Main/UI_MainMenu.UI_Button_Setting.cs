@@ -4,7 +4,6 @@ using Utility.DataSystem;
 using Utility;
 using FairyGUI;
 using FairyGUI.Utils;
-using static Main;
 using UISystem;
 using Fields;
 using Utility.PoolSystem;

@@ -273,7 +273,7 @@ namespace UIPackage_Main
                 a.setting != null &&
                 a.setting.TurretSetting != null &&
                 (int)a.setting.BuildingType == 0 &&
-                (a.setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.RadiationTurret ||
+                (a.setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.BaseTurret ||
                 a.setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.SynthesisTurret)).OrderBy(a =>
                 a.pair.Key).Select(a => a.pair.Key);
             HasMetBuildingHashSet.Clear();

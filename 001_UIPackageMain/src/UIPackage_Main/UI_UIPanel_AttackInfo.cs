@@ -7,6 +7,7 @@ using UISystem;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Utility.PoolSystem;
+using Utility;
 
 namespace UIPackage_Main
 {

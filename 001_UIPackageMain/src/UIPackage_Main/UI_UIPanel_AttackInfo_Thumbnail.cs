@@ -3,6 +3,7 @@ using static FSM_Main;
 using UISystem;
 using UnityEngine;
 using UnityEngine.Rendering;
+using Utility;
 
 namespace UIPackage_Main
 {

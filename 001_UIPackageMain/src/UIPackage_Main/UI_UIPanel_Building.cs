@@ -111,7 +111,7 @@ namespace UIPackage_Main
             m_Label_CritChance.SetVar("value", turretContext.GetValue(F_Turret.CritChance, FieldComponents.All).ToString("P0")).FlushVars();
             // The stored multiplier is a bonus on top of base damage; 0.5 shows as 150 %.
             m_Label_CritDamage.SetVar("value", (turretContext.GetValue(F_Turret.CritDamageMulti, FieldComponents.All).AsFloat(0) + 1).ToString("P0")).FlushVars();
-            m_Label_AttackInterval.SetVar("value", turret.GetAttackInterval().ToString("0.##")).FlushVars();
+            m_Label_AttackInterval.SetVar("value", turret.Context.GetAttackInterval().ToString("0.##")).FlushVars();
         }
 
         public void SetBuilding(UPRef<Building> buildingRef)
@@ -146,7 +146,7 @@ namespace UIPackage_Main
 
             m_Btn_Remove.visible = building.RemoveType != BuildingSetting.RemoveTypes.CannotRemoveable;
 
-            bool isTurret = building is Building_Turret && (building.Setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.BasicTurret
+            bool isTurret = building is Building_Turret && (building.Setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.BaseTurret
                 || building.Setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.SynthesisTurret);
             m_Controller_BuildingType.selectedIndex = isTurret ? 0 : 1;
 

@@ -7,6 +7,7 @@ using Fields;
 using DataSystem;
 using UISystem;
 using static Fields.DataFieldContextEX_Field;
+using static Utility.ListEX;
 using Utility;
 
 namespace UIPackage_Main
@@ -108,11 +109,11 @@ namespace UIPackage_Main
                     case Item.Categorys.TileGroup:
                         if (tmp_item.TileGroupSetting.Category == TileGroupSetting.Categorys.Ground_1x1)
                         {
-                            UIManager.Inst.InvokeInstantEvent(Fields.Events_UI.UI_OnClickWallCard);
+                            UIManager.Inst.InvokeInstantEvent(Fields.Events_UI.UI_OnClick1x1GroundCard);
                         }
                         else
                         {
-                            UIManager.Inst.InvokeInstantEvent(Fields.Events_UI.UI_OnClickTileGroupCard);
+                            UIManager.Inst.InvokeInstantEvent(Fields.Events_UI.UI_OnClick3x3GroundCard);
                         }
                         break;
                     case Item.Categorys.Building:

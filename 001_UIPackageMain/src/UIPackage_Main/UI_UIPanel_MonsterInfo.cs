@@ -52,7 +52,7 @@ namespace UIPackage_Main
             }
             else
             {
-                if (tmp_LevelSetting.MonsterType == DataSystem.LevelSetting.MonsterTypes.Normal)
+                if (tmp_LevelSetting.MonsterType == DataSystem.LevelSetting.MonsterTyps.Normal)
                 {
                     this.MonsterSettings = tmp_LevelSetting.MonsterSettings;
                     this.monsterSetting = null;

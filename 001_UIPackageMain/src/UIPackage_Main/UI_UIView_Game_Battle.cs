@@ -136,7 +136,7 @@ namespace UIPackage_Main
             {
                 monsterSetting = Main.Game.Data.LevelSetting.MonsterSetting;
             }
-            else if (Main.Game.Data.LevelSetting.MonsterType == LevelSetting.MonsterTyps.Multipule)
+            else if (Main.Game.Data.LevelSetting.MonsterType == LevelSetting.MonsterTyps.Normal)
             {
                 // With several monsters only the first one's bar type is used. An empty list gives
                 // null, which leads to the warning below and no bar.

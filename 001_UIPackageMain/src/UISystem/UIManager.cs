@@ -1091,7 +1091,7 @@ namespace UISystem
 
         public void ShowConfirmPopup(string titleKey, 
             string yesTitleKey, string noTitleKey,
-            Action yesAction, Action noAction, Action closeAction = null, bool closeBtnVisible = false)
+            Action yesAction, Action noAction = null, Action closeAction = null, bool closeBtnVisible = false)
         {
             UIPanelConfirmPopup.Show(titleKey, yesTitleKey, noTitleKey, yesAction, noAction, closeAction, closeBtnVisible);
         }

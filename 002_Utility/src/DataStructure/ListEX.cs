@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -76,6 +77,20 @@ namespace Utility
         {
             foreach (var item in items)
                 set.Add(item);
+        }
+
+        /// <summary>
+        /// A read-only set of a copy of the items; duplicates are kept once.
+        /// </summary>
+        public static ReadOnlySet<T> ToReadOnlySet<T>(this IEnumerable<T> items)
+        {
+            return new ReadOnlySet<T>(new HashSet<T>(items));
+        }
+
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+        {
+            foreach (var item in items)
+                action(item);
         }
     }
 }

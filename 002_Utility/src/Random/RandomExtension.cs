@@ -213,6 +213,14 @@ namespace Utility.Random
 			}
 
 		}
+
+		/// <summary>
+		/// Get a random element from the list based on weights of each element, as <see cref="GetWeightedElement{T}(IRandomSource, IList{T}, Func{T, float})"/> does
+		/// </summary>
+		public static T GetWeightedElement<T>(this IList<T> elements, IRandomSource rnd, Func<T, float> func_getWeightFromElement)
+		{
+			return rnd.GetWeightedElement(elements, func_getWeightFromElement);
+		}
 		#endregion
 
 		#region List Utility
@@ -257,6 +265,14 @@ namespace Utility.Random
 				list[j] = list[i];
 				list[i] = tmp;
 			}
+		}
+
+		/// <summary>
+		/// Shuffle the whole list with the random source, as <see cref="Shuffle{T}(IRandomSource, IList{T}, int, int)"/> does
+		/// </summary>
+		public static void Shuffle<T>(this IList<T> list, IRandomSource rnd)
+		{
+			rnd.Shuffle(list);
 		}
 
 		/// <summary>

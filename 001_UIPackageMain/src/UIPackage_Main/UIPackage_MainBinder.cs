@@ -1,0 +1,127 @@
+using FairyGUI;
+
+namespace UIPackage_Main
+{
+	/// <summary>
+	/// Registers every generated UI_* class as the extension type of its package item, so that
+	/// UIPackage.CreateObject returns the bound class.
+	/// </summary>
+	public class UIPackage_MainBinder
+	{
+		public static void BindAll()
+		{
+			UIObjectFactory.SetPackageItemExtension(UI_0_DEF.URL, typeof(UI_0_DEF));
+			UIObjectFactory.SetPackageItemExtension(UI_0_eatmonster.URL, typeof(UI_0_eatmonster));
+			UIObjectFactory.SetPackageItemExtension(UI_0_fly.URL, typeof(UI_0_fly));
+			UIObjectFactory.SetPackageItemExtension(UI_0_higher.URL, typeof(UI_0_higher));
+			UIObjectFactory.SetPackageItemExtension(UI_0_HP.URL, typeof(UI_0_HP));
+			UIObjectFactory.SetPackageItemExtension(UI_0_stopcar.URL, typeof(UI_0_stopcar));
+			UIObjectFactory.SetPackageItemExtension(UI_0_testsnake.URL, typeof(UI_0_testsnake));
+			UIObjectFactory.SetPackageItemExtension(UI_A07_car.URL, typeof(UI_A07_car));
+			UIObjectFactory.SetPackageItemExtension(UI_A07_slime.URL, typeof(UI_A07_slime));
+			UIObjectFactory.SetPackageItemExtension(UI_A07_sm.URL, typeof(UI_A07_sm));
+			UIObjectFactory.SetPackageItemExtension(UI_A17_snake.URL, typeof(UI_A17_snake));
+			UIObjectFactory.SetPackageItemExtension(UI_A17_sphere.URL, typeof(UI_A17_sphere));
+			UIObjectFactory.SetPackageItemExtension(UI_A17_zealot.URL, typeof(UI_A17_zealot));
+			UIObjectFactory.SetPackageItemExtension(UI_A30_8hands.URL, typeof(UI_A30_8hands));
+			UIObjectFactory.SetPackageItemExtension(UI_A30_god.URL, typeof(UI_A30_god));
+			UIObjectFactory.SetPackageItemExtension(UI_A30_hero.URL, typeof(UI_A30_hero));
+			UIObjectFactory.SetPackageItemExtension(UI_AttackInfo.URL, typeof(UI_AttackInfo));
+			UIObjectFactory.SetPackageItemExtension(UI_AttackInfo_Acid.URL, typeof(UI_AttackInfo_Acid));
+			UIObjectFactory.SetPackageItemExtension(UI_boss_show_n.URL, typeof(UI_boss_show_n));
+			UIObjectFactory.SetPackageItemExtension(UI_BossHPBar.URL, typeof(UI_BossHPBar));
+			UIObjectFactory.SetPackageItemExtension(UI_BossHPBar_DEF.URL, typeof(UI_BossHPBar_DEF));
+			UIObjectFactory.SetPackageItemExtension(UI_BossHPBar_Hands8.URL, typeof(UI_BossHPBar_Hands8));
+			UIObjectFactory.SetPackageItemExtension(UI_BossHPBar_Hero.URL, typeof(UI_BossHPBar_Hero));
+			UIObjectFactory.SetPackageItemExtension(UI_BossHPBar_Higher.URL, typeof(UI_BossHPBar_Higher));
+			UIObjectFactory.SetPackageItemExtension(UI_BossHPBar_Normal.URL, typeof(UI_BossHPBar_Normal));
+			UIObjectFactory.SetPackageItemExtension(UI_BossHPBar_Slime.URL, typeof(UI_BossHPBar_Slime));
+			UIObjectFactory.SetPackageItemExtension(UI_BossHPBar_Sphere.URL, typeof(UI_BossHPBar_Sphere));
+			UIObjectFactory.SetPackageItemExtension(UI_BossHPBar_Zealot.URL, typeof(UI_BossHPBar_Zealot));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_AttackInfo.URL, typeof(UI_Button_AttackInfo));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_Backpack.URL, typeof(UI_Button_Backpack));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_BackpackItem.URL, typeof(UI_Button_BackpackItem));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_ContinueGame.URL, typeof(UI_Button_ContinueGame));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_Credits.URL, typeof(UI_Button_Credits));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_DrawCard.URL, typeof(UI_Button_DrawCard));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_FinalChallenge.URL, typeof(UI_Button_FinalChallenge));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_Illustration.URL, typeof(UI_Button_Illustration));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_MonsterInfo.URL, typeof(UI_Button_MonsterInfo));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_Quit.URL, typeof(UI_Button_Quit));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_Setting.URL, typeof(UI_Button_Setting));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_Start.URL, typeof(UI_Button_Start));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_StartBattle.URL, typeof(UI_Button_StartBattle));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_SupplyCount.URL, typeof(UI_Button_SupplyCount));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_SystemPluginItem.URL, typeof(UI_Button_SystemPluginItem));
+			UIObjectFactory.SetPackageItemExtension(UI_Button_UpgradeSupplyLevel.URL, typeof(UI_Button_UpgradeSupplyLevel));
+			UIObjectFactory.SetPackageItemExtension(UI_ComboBox_DisplayMode_popup.URL, typeof(UI_ComboBox_DisplayMode_popup));
+			UIObjectFactory.SetPackageItemExtension(UI_ComboBox_Language_popup.URL, typeof(UI_ComboBox_Language_popup));
+			UIObjectFactory.SetPackageItemExtension(UI_ComboBox_Resolution_popup.URL, typeof(UI_ComboBox_Resolution_popup));
+			UIObjectFactory.SetPackageItemExtension(UI_Component_ExclamationMark.URL, typeof(UI_Component_ExclamationMark));
+			UIObjectFactory.SetPackageItemExtension(UI_Component_GainChip.URL, typeof(UI_Component_GainChip));
+			UIObjectFactory.SetPackageItemExtension(UI_Component_ProgressPoint.URL, typeof(UI_Component_ProgressPoint));
+			UIObjectFactory.SetPackageItemExtension(UI_Component_RedCrossTip.URL, typeof(UI_Component_RedCrossTip));
+			UIObjectFactory.SetPackageItemExtension(UI_Component_RightCorner.URL, typeof(UI_Component_RightCorner));
+			UIObjectFactory.SetPackageItemExtension(UI_CraftComponent.URL, typeof(UI_CraftComponent));
+			UIObjectFactory.SetPackageItemExtension(UI_CraftRecipe.URL, typeof(UI_CraftRecipe));
+			UIObjectFactory.SetPackageItemExtension(UI_EquipmentSlot.URL, typeof(UI_EquipmentSlot));
+			UIObjectFactory.SetPackageItemExtension(UI_Item_AttackInfo_Thumbnail.URL, typeof(UI_Item_AttackInfo_Thumbnail));
+			UIObjectFactory.SetPackageItemExtension(UI_Item_DropLevel.URL, typeof(UI_Item_DropLevel));
+			UIObjectFactory.SetPackageItemExtension(UI_Item_Handful.URL, typeof(UI_Item_Handful));
+			UIObjectFactory.SetPackageItemExtension(UI_Item_Handful_Amplify.URL, typeof(UI_Item_Handful_Amplify));
+			UIObjectFactory.SetPackageItemExtension(UI_Item_Handful_Stack.URL, typeof(UI_Item_Handful_Stack));
+			UIObjectFactory.SetPackageItemExtension(UI_Item_HPBar_Zealot.URL, typeof(UI_Item_HPBar_Zealot));
+			UIObjectFactory.SetPackageItemExtension(UI_Item_LevelType.URL, typeof(UI_Item_LevelType));
+			UIObjectFactory.SetPackageItemExtension(UI_Item_Shortcut.URL, typeof(UI_Item_Shortcut));
+			UIObjectFactory.SetPackageItemExtension(UI_Item_Supply.URL, typeof(UI_Item_Supply));
+			UIObjectFactory.SetPackageItemExtension(UI_Item_SystemPluginUnlock.URL, typeof(UI_Item_SystemPluginUnlock));
+			UIObjectFactory.SetPackageItemExtension(UI_Label_BuildingHeadBar.URL, typeof(UI_Label_BuildingHeadBar));
+			UIObjectFactory.SetPackageItemExtension(UI_Label_DamageNumber.URL, typeof(UI_Label_DamageNumber));
+			UIObjectFactory.SetPackageItemExtension(UI_Label_HP.URL, typeof(UI_Label_HP));
+			UIObjectFactory.SetPackageItemExtension(UI_Label_NextLevel.URL, typeof(UI_Label_NextLevel));
+			UIObjectFactory.SetPackageItemExtension(UI_Label_UpgradeSupplyLevelCost.URL, typeof(UI_Label_UpgradeSupplyLevelCost));
+			UIObjectFactory.SetPackageItemExtension(UI_Lable_DialogueEntry.URL, typeof(UI_Lable_DialogueEntry));
+			UIObjectFactory.SetPackageItemExtension(UI_MainMenu_SubRightItem.URL, typeof(UI_MainMenu_SubRightItem));
+			UIObjectFactory.SetPackageItemExtension(UI_MonsterInfo.URL, typeof(UI_MonsterInfo));
+			UIObjectFactory.SetPackageItemExtension(UI_Panel_ChooseTurret.URL, typeof(UI_Panel_ChooseTurret));
+			UIObjectFactory.SetPackageItemExtension(UI_Panel_Illustration.URL, typeof(UI_Panel_Illustration));
+			UIObjectFactory.SetPackageItemExtension(UI_Panel_Shortcut.URL, typeof(UI_Panel_Shortcut));
+			UIObjectFactory.SetPackageItemExtension(UI_Panel_ShowImage.URL, typeof(UI_Panel_ShowImage));
+			UIObjectFactory.SetPackageItemExtension(UI_ProgressBar_MonsterHPUnlock.URL, typeof(UI_ProgressBar_MonsterHPUnlock));
+			UIObjectFactory.SetPackageItemExtension(UI_ProgressBar_SupplyInfo.URL, typeof(UI_ProgressBar_SupplyInfo));
+			UIObjectFactory.SetPackageItemExtension(UI_ScrollBar_AttackInfo.URL, typeof(UI_ScrollBar_AttackInfo));
+			UIObjectFactory.SetPackageItemExtension(UI_ScrollBar_HandfulItemPanel.URL, typeof(UI_ScrollBar_HandfulItemPanel));
+			UIObjectFactory.SetPackageItemExtension(UI_ScrollBar_Illustration.URL, typeof(UI_ScrollBar_Illustration));
+			UIObjectFactory.SetPackageItemExtension(UI_ScrollPane_Illustration.URL, typeof(UI_ScrollPane_Illustration));
+			UIObjectFactory.SetPackageItemExtension(UI_SystemPlugin.URL, typeof(UI_SystemPlugin));
+			UIObjectFactory.SetPackageItemExtension(UI_Tooltip_BackpackItem.URL, typeof(UI_Tooltip_BackpackItem));
+			UIObjectFactory.SetPackageItemExtension(UI_Tooltip_SystemPluginItem.URL, typeof(UI_Tooltip_SystemPluginItem));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_AttackInfo.URL, typeof(UI_UIPanel_AttackInfo));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_AttackInfo_Thumbnail.URL, typeof(UI_UIPanel_AttackInfo_Thumbnail));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_Backpack.URL, typeof(UI_UIPanel_Backpack));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_BossDebut.URL, typeof(UI_UIPanel_BossDebut));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_Building.URL, typeof(UI_UIPanel_Building));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_Building_Upgrade.URL, typeof(UI_UIPanel_Building_Upgrade));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_ConfirmPopup.URL, typeof(UI_UIPanel_ConfirmPopup));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_ConfirmPopup3Option.URL, typeof(UI_UIPanel_ConfirmPopup3Option));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_CraftTable.URL, typeof(UI_UIPanel_CraftTable));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_DrawCard.URL, typeof(UI_UIPanel_DrawCard));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_DropLevel.URL, typeof(UI_UIPanel_DropLevel));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_GameOver.URL, typeof(UI_UIPanel_GameOver));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_GameWin.URL, typeof(UI_UIPanel_GameWin));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_HandfulItems.URL, typeof(UI_UIPanel_HandfulItems));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_LevelArrivalNotification.URL, typeof(UI_UIPanel_LevelArrivalNotification));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_MonsterInfo.URL, typeof(UI_UIPanel_MonsterInfo));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_NextTenLevelType.URL, typeof(UI_UIPanel_NextTenLevelType));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_SupplyInfo.URL, typeof(UI_UIPanel_SupplyInfo));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_SystemPlugin.URL, typeof(UI_UIPanel_SystemPlugin));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_SystemPluginReward.URL, typeof(UI_UIPanel_SystemPluginReward));
+			UIObjectFactory.SetPackageItemExtension(UI_UIPanel_TryEnterTestLevel.URL, typeof(UI_UIPanel_TryEnterTestLevel));
+			UIObjectFactory.SetPackageItemExtension(UI_UIView_Game.URL, typeof(UI_UIView_Game));
+			UIObjectFactory.SetPackageItemExtension(UI_UIView_Game_Battle.URL, typeof(UI_UIView_Game_Battle));
+			UIObjectFactory.SetPackageItemExtension(UI_UIView_Game_Construction.URL, typeof(UI_UIView_Game_Construction));
+			UIObjectFactory.SetPackageItemExtension(UI_UIView_GameSetting.URL, typeof(UI_UIView_GameSetting));
+			UIObjectFactory.SetPackageItemExtension(UI_UIView_MainMenu.URL, typeof(UI_UIView_MainMenu));
+		}
+	}
+}
