@@ -20,9 +20,7 @@ namespace FairyGUI
         internal GComponent _parent;
         internal PackageItem packageItem;
         internal bool _disposed;
-        bool _visible = true, _touchable = true, _enabled = true;
-        float _x, _y, _width = 100, _height = 100, _alpha = 1, _scaleX = 1, _scaleY = 1, _rotation;
-        Vector2 _pivot;
+        float _width = 100, _height = 100, _alpha = 1;
         DisplayObject _displayObject;
         List<GObject> _sizeFollowers;
 
@@ -41,19 +39,23 @@ namespace FairyGUI
             }
         }
 
-        public bool visible { get => _visible; set => _visible = value; }
-        public bool touchable { get => _touchable; set => _touchable = value; }
-        public bool enabled { get => _enabled; set => _enabled = value; }
-        public bool grayed { get => !_enabled; set => _enabled = !value; }
+        public bool visible { get; set; } = true;
+        public bool touchable { get; set; } = true;
+        public bool enabled { get; set; } = true;
         public float alpha { get => _alpha; set => _alpha = Mathf.Clamp01(value); }
-        public float rotation { get => _rotation; set => _rotation = value; }
-        public Vector2 pivot { get => _pivot; set => _pivot = value; }
+        public float rotation { get; set; }
+        public Vector2 pivot { get; set; }
 
-        public float x { get => _x; set => _x = value; }
-        public float y { get => _y; set => _y = value; }
-        public Vector2 xy { get => new Vector2(_x, _y); set { _x = value.x; _y = value.y; } }
-        public Vector3 position { get => new Vector3(_x, _y, 0); set { _x = value.x; _y = value.y; } }
-        public void SetXY(float xv, float yv) { _x = xv; _y = yv; }
+        public float x { get; set; }
+        public float y { get; set; }
+        public Vector2 xy { get => new Vector2(x, y); set => SetXY(value.x, value.y); }
+        public Vector3 position { get => new Vector3(x, y, 0); set => SetXY(value.x, value.y); }
+
+        public void SetXY(float xv, float yv)
+        {
+            x = xv;
+            y = yv;
+        }
 
         public float width { get => _width; set => SetSize(value, _height); }
         public float height { get => _height; set => SetSize(_width, value); }
@@ -70,9 +72,17 @@ namespace FairyGUI
                 if (!f._disposed) f.SetSize(f._width + dw, f._height + dh);
         }
 
-        public float scaleX { get => _scaleX; set => _scaleX = value; }
-        public float scaleY { get => _scaleY; set => _scaleY = value; }
-        public Vector2 scale { get => new Vector2(_scaleX, _scaleY); set { _scaleX = value.x; _scaleY = value.y; } }
+        public float scaleX { get; set; } = 1;
+        public float scaleY { get; set; } = 1;
+        public Vector2 scale
+        {
+            get => new Vector2(scaleX, scaleY);
+            set
+            {
+                scaleX = value.x;
+                scaleY = value.y;
+            }
+        }
 
         public virtual string text { get => null; set { } }
         public virtual string icon { get => null; set { } }
@@ -82,8 +92,6 @@ namespace FairyGUI
 
         public GComponent asCom => this as GComponent;
         public GButton asButton => this as GButton;
-        public GLabel asLabel => this as GLabel;
-        public GList asList => this as GList;
         public GTextField asTextField => this as GTextField;
         public GMovieClip asMovieClip => this as GMovieClip;
 
@@ -116,13 +124,13 @@ namespace FairyGUI
         // No scaling or rotation is modelled: local and global differ by the sum of the positions.
         public Vector2 LocalToGlobal(Vector2 pt)
         {
-            for (var o = this; o != null; o = o._parent) pt += new Vector2(o._x, o._y);
+            for (var o = this; o != null; o = o._parent) pt += new Vector2(o.x, o.y);
             return pt;
         }
 
         public Vector2 GlobalToLocal(Vector2 pt)
         {
-            for (var o = this; o != null; o = o._parent) pt -= new Vector2(o._x, o._y);
+            for (var o = this; o != null; o = o._parent) pt -= new Vector2(o.x, o.y);
             return pt;
         }
 
@@ -143,9 +151,6 @@ namespace FairyGUI
             if (_parent is GList list && (context.type == "onClick" || context.type == "onRightClick"))
                 list.OnItemClick(this, context);
         }
-
-        // Applies text from the package definition or from the strings source.
-        internal virtual void SetupText(string value) => text = value;
     }
 
     public class GComponent : GObject
@@ -161,7 +166,6 @@ namespace FairyGUI
         internal override DisplayObject NewDisplayObject() => new Container(this);
         public ScrollPane scrollPane => _scrollPane ??= new ScrollPane(this);
         public float viewWidth => width;
-        public float viewHeight => height;
 
         public GObject GetChildAt(int index)
         {
@@ -264,8 +268,6 @@ namespace FairyGUI
             return _transitions[index];
         }
 
-        public Transition GetTransition(string transitionName) => _transitions.Find(t => t.name == transitionName);
-
         // Called by the package builder once the children, controllers and transitions exist;
         // the generated UI_* classes override it to bind them. The XML argument is always null.
         public virtual void ConstructFromXML(XML xml) { }
@@ -341,11 +343,11 @@ namespace FairyGUI
         static Stage s_Inst;
         public static Stage inst => s_Inst ??= new Stage();
 
-        // The object under the pointer, set by the host (UIHost); null over the scene.
+        // The object under the pointer, set by the host (UIHost); null over the scene. It stays
+        // set while a click is handled, even if a handler hides or removes the object.
         internal static GObject s_Hover;
-        internal static bool s_OffUI;
 
-        public static bool isTouchOnUI => !s_OffUI && s_Hover != null && !s_Hover._disposed && s_Hover.onStage;
+        public static bool isTouchOnUI => s_Hover != null;
 
         // Input.mousePosition in UI coordinates (origin at the top left).
         public Vector2 touchPosition
@@ -364,20 +366,17 @@ namespace FairyGUI
 
         // No audio output.
         public void PlayOneShotSound(AudioClip clip, float volumeScale) { }
-        public void PlayOneShotSound(AudioClip clip) { }
     }
 
-    public class DisplayObject : EventDispatcher
+    public class DisplayObject
     {
-        internal readonly GObject _owner;
+        readonly GObject _owner;
         GameObject _gameObject;
 
         internal DisplayObject(GObject owner) => _owner = owner;
 
-        public GObject gOwner => _owner;
         // A GameObject is made only when asked for (nothing is drawn through it).
-        public GameObject gameObject => _gameObject ??= new GameObject(_owner == null ? "DisplayObject" : "GObject:" + _owner.name);
-        public Transform cachedTransform => gameObject.transform;
+        public Transform cachedTransform => (_gameObject ??= new GameObject("GObject:" + _owner.name)).transform;
     }
 
     public class Container : DisplayObject
@@ -394,13 +393,12 @@ namespace FairyGUI
     public class ScrollPane
     {
         readonly GComponent _owner;
-        float _posX, _posY;
+        float _posX;
 
         internal ScrollPane(GComponent owner) => _owner = owner;
 
         public bool pageMode { get; set; }
         public float viewWidth => _owner.width;
-        public float viewHeight => _owner.height;
 
         public float contentWidth
         {
@@ -412,18 +410,7 @@ namespace FairyGUI
             }
         }
 
-        public float contentHeight
-        {
-            get
-            {
-                float h = 0;
-                foreach (var c in _owner._children) h = Math.Max(h, c.y + c.height);
-                return h;
-            }
-        }
-
         public float posX { get => _posX; set => _posX = Mathf.Clamp(value, 0, Math.Max(0, contentWidth - viewWidth)); }
-        public float posY { get => _posY; set => _posY = Mathf.Clamp(value, 0, Math.Max(0, contentHeight - viewHeight)); }
 
         float Step => pageMode ? viewWidth : 25;
         public void ScrollLeft(float ratio = 1, bool animation = false) => posX -= Step * ratio;

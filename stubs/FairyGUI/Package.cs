@@ -29,6 +29,7 @@ namespace FairyGUI
     //     <child type="image" name="n0"/>
     //     <child src="Item_Handful_Stack" name="Stack"/>        (nested component, by item name)
     //     <child type="list" name="List" item="Item_Handful" selection="multipleSingleClick"/>
+    //     <child type="button" name="Speed_X2" mode="radio" controller="Speed" page="1"/>
     //     <child type="text" name="title" text="{count=0}"/>
     //   </component>
     //   <image id="img1" name="icon_x"/>  <sound id="snd1" name="click"/>
@@ -37,8 +38,10 @@ namespace FairyGUI
     // Child types: those plus text, richtext, image, graph, group, loader, movieclip. Optional
     // attributes: component size="w,h", mode (button: common/check/radio); child id (default: the
     // name), text, icon, visible, xy, size, mode, value, max, item (list default item name or URL),
-    // selection (single/multipleSingleClick/none). Controller page names; transition duration
-    // (default 0.3 s) and hook labels at times.
+    // selection (single/multiple/multipleSingleClick/none), count (list items made at once),
+    // controller + page (a button selecting that page of the parent's controller, and selected
+    // while it is shown). Controller page names; transition duration (default 0.3 s) and hook
+    // labels at times.
     public class UIPackage
     {
         static readonly Dictionary<string, UIPackage> s_ById = new Dictionary<string, UIPackage>();
@@ -50,7 +53,7 @@ namespace FairyGUI
 
         public string id { get; private set; }
         public string name { get; private set; }
-        public string assetPath { get; private set; }
+        internal string assetPath { get; private set; }
 
         public static UIPackage AddPackage(string assetPath)
         {
@@ -81,10 +84,9 @@ namespace FairyGUI
         }
 
         public static UIPackage GetByName(string pkgName) => pkgName != null && s_ByName.TryGetValue(pkgName, out var p) ? p : null;
-        public static UIPackage GetById(string pkgId) => pkgId != null && s_ById.TryGetValue(pkgId, out var p) ? p : null;
 
         public PackageItem GetItemByName(string itemName) => itemName != null && _byName.TryGetValue(itemName, out var pi) ? pi : null;
-        public PackageItem GetItem(string itemId) => itemId != null && _byId.TryGetValue(itemId, out var pi) ? pi : null;
+        internal PackageItem GetItem(string itemId) => itemId != null && _byId.TryGetValue(itemId, out var pi) ? pi : null;
 
         public static GObject CreateObject(string pkgName, string resName)
         {
@@ -202,7 +204,7 @@ namespace FairyGUI
                 else child = (GObject)Activator.CreateInstance(TypeOf((string)c.Attribute("type") ?? "component"));
                 child.name = (string)c.Attribute("name") ?? "";
                 child.id = (string)c.Attribute("id") ?? child.name;
-                Setup(child, c, pi);
+                Setup(com, child, c, pi);
                 com._children.Add(child);
                 child._parent = com;
             }
@@ -222,7 +224,7 @@ namespace FairyGUI
             com.ConstructFromXML(null);
         }
 
-        static void Setup(GObject child, XElement c, PackageItem owner)
+        static void Setup(GComponent com, GObject child, XElement c, PackageItem owner)
         {
             ApplySize(child, c);
             var xy = (string)c.Attribute("xy");
@@ -234,20 +236,35 @@ namespace FairyGUI
             if ((string)c.Attribute("visible") == "false") child.visible = false;
             var text = (string)c.Attribute("text");
             if (s_Strings.TryGetValue(owner.id + "-" + child.id, out var translated)) text = translated;
-            if (text != null) child.SetupText(text);
+            if (text != null) child.text = text;
             var icon = (string)c.Attribute("icon");
             if (icon != null) child.icon = icon;
             var mode = (string)c.Attribute("mode");
-            if (mode != null && child is GButton b) b.mode = Mode(mode);
+            if (child is GButton b)
+            {
+                if (mode != null) b.mode = Mode(mode);
+                var controller = (string)c.Attribute("controller");
+                if (controller != null)
+                {
+                    b.relatedController = com.GetController(controller)
+                        ?? throw new InvalidDataException($"FairyGUI: {owner.owner.name}/{owner.name}: no controller '{controller}' for '{child.name}'");
+                    b.relatedPage = int.Parse((string)c.Attribute("page") ?? "0", CultureInfo.InvariantCulture);
+                    b.relatedController._buttons.Add(b);
+                    b.SetState(b.relatedController.selectedIndex == b.relatedPage);
+                }
+            }
             if (child is GList list)
             {
                 var item = (string)c.Attribute("item");
                 if (item != null) list.defaultItem = item.StartsWith("ui://") ? item : "ui://" + owner.owner.name + "/" + item;
                 switch ((string)c.Attribute("selection"))
                 {
+                    case "multiple": list.selectionMode = ListSelectionMode.Multiple; break;
                     case "multipleSingleClick": list.selectionMode = ListSelectionMode.MultipleSingleClick; break;
                     case "none": list.selectionMode = ListSelectionMode.None; break;
                 }
+                var count = (string)c.Attribute("count");
+                if (count != null) list.numItems = int.Parse(count, CultureInfo.InvariantCulture);
             }
             var max = (string)c.Attribute("max");
             var value = (string)c.Attribute("value");

@@ -31,7 +31,7 @@ namespace FairyGUI
             float dt = Time.unscaledDeltaTime;
             Timers.inst.Advance(dt);
             GTween.Advance();
-            foreach (var t in s_Transitions.ToArray()) t.Advance(dt);
+            foreach (var t in s_Transitions.ToArray()) Guard(() => t.Advance(dt));
             var root = GRoot.inst;
             if (root.width != Screen.width || root.height != Screen.height) root.SetSize(Screen.width, Screen.height);
             UpdateTree(root);
@@ -40,9 +40,22 @@ namespace FairyGUI
         static void UpdateTree(GComponent com)
         {
             if (!com.visible || com.isDisposed) return;
-            com.CallUpdate();
+            Guard(com.CallUpdate);
             foreach (var c in com._children.ToArray())
                 if (c is GComponent cc && cc._parent == com) UpdateTree(cc);
+        }
+
+        // An exception in one callback is logged and does not stop the others of the frame.
+        internal static void Guard(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
     }
 
@@ -125,10 +138,14 @@ namespace FairyGUI
                     e.removed = true;
                     _entries.Remove(e);
                 }
-                e.callback(e.param);
+                FrameClock.Guard(() => e.callback(e.param));
             }
             foreach (var r in _routines.ToArray())
-                if (!Step(r)) _routines.Remove(r);
+            {
+                bool alive = false;
+                FrameClock.Guard(() => alive = Step(r));
+                if (!alive) _routines.Remove(r);
+            }
         }
 
         static bool Step(IEnumerator r)
@@ -140,7 +157,7 @@ namespace FairyGUI
 
     public class TweenValue
     {
-        public float x, y, z, w;
+        public float x, y;
         public Vector2 vec2 { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
     }
 
@@ -157,9 +174,6 @@ namespace FairyGUI
         GTweenCallback1 _onUpdate;
 
         public TweenValue value { get; } = new TweenValue();
-        public TweenValue startValue => start;
-        public TweenValue endValue => end;
-        public float normalizedTime { get; private set; }
         public bool completed { get; private set; }
 
         public GTweener OnUpdate(GTweenCallback1 callback)
@@ -225,7 +239,6 @@ namespace FairyGUI
 
         void Set(float t)
         {
-            normalizedTime = t;
             float e = 1 - (1 - t) * (1 - t);
             value.x = start.x + (end.x - start.x) * e;
             value.y = start.y + (end.y - start.y) * e;
@@ -267,13 +280,11 @@ namespace FairyGUI
             return t;
         }
 
-        public static void Kill(object target, bool complete = false)
+        internal static void KillTweens(object target)
         {
             foreach (var t in s_Active.ToArray())
-                if (t.target == target) t.Kill(complete);
+                if (t.target == target) t.Kill(false);
         }
-
-        internal static void KillTweens(object target) => Kill(target, false);
 
         static GTweener New(float duration)
         {
@@ -285,7 +296,7 @@ namespace FairyGUI
 
         internal static void Advance()
         {
-            foreach (var t in s_Active.ToArray()) t.Advance();
+            foreach (var t in s_Active.ToArray()) FrameClock.Guard(t.Advance);
             s_Active.RemoveAll(t => t.killed);
         }
     }
@@ -363,15 +374,13 @@ namespace FairyGUI
         internal bool _started;
         internal object _sourceData;
 
-        public bool dragging => _started;
-
         public void StartDrag(GObject source, string icon, object sourceData, int touchPointID = -1)
         {
             _started = true;
             _sourceData = sourceData;
         }
 
-        public void Cancel()
+        internal void Cancel()
         {
             _started = false;
             _sourceData = null;

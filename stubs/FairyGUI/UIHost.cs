@@ -107,7 +107,6 @@ namespace FairyGUI
             else target = null;
             var prev = Stage.s_Hover;
             Stage.s_Hover = target;
-            Stage.s_OffUI = target == null;
             GRoot.inst.touchTarget = target;
             if (prev == target) return;
             var oldChain = Chain(prev);
@@ -166,8 +165,9 @@ namespace FairyGUI
             else Stage.inst.Bubble("onKeyDown", null, input, Stage.inst);
         }
 
-        // The visible UI tree, one line per visible object, two spaces per depth: type, name,
-        // "text", value=v/max, selectedIndex=i, selected, controller=page..., enabled=false.
+        // The visible UI tree, one line per visible object, two spaces per depth: [index] for a list
+        // item, type, name, "text", value=v/max, selectedIndex=i, selected, controller=page...,
+        // enabled=false.
         public static string Dump()
         {
             var sb = new StringBuilder();
@@ -235,7 +235,9 @@ namespace FairyGUI
         static void DumpNode(StringBuilder sb, GObject o, int depth)
         {
             if (!o.visible) return;
-            sb.Append(' ', depth * 2).Append(o.GetType().Name);
+            sb.Append(' ', depth * 2);
+            if (o.parent is GList owner) sb.Append('[').Append(owner.GetChildIndex(o)).Append("] ");
+            sb.Append(o.GetType().Name);
             if (!string.IsNullOrEmpty(o.name)) sb.Append(' ').Append(o.name);
             string text = o switch
             {

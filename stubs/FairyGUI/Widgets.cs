@@ -75,20 +75,29 @@ namespace FairyGUI
         public GTextField GetTextField() => _parts.TextField;
         internal string shownTitle => _parts.shownTitle;
 
-        // Common buttons cannot be selected, as in FairyGUI; setting it fires no event.
+        // Common buttons cannot be selected, as in FairyGUI; setting it fires no event. A button
+        // tied to a controller page selects that page when it becomes selected.
         public bool selected
         {
             get => _selected;
             set
             {
                 if (mode == ButtonMode.Common || _selected == value) return;
-                _selected = value;
-                if (_buttonController != null)
-                {
-                    var page = value ? "down" : "up";
-                    if (_buttonController.HasPage(page)) _buttonController.selectedPage = page;
-                }
+                SetState(value);
+                if (value && relatedController != null) relatedController.selectedIndex = relatedPage;
             }
+        }
+
+        internal Controller relatedController;
+        internal int relatedPage;
+
+        internal void SetState(bool value)
+        {
+            if (mode == ButtonMode.Common) return;
+            _selected = value;
+            if (_buttonController == null) return;
+            var page = value ? "down" : "up";
+            if (_buttonController.HasPage(page)) _buttonController.selectedPage = page;
         }
 
         internal override void AfterConstruct() => _buttonController = GetController("button");
@@ -113,6 +122,8 @@ namespace FairyGUI
                     selected = true;
                     onChanged.Call();
                 }
+                else if (mode == ButtonMode.Common && relatedController != null)
+                    relatedController.selectedIndex = relatedPage;
             }
             base.OnBubble(context);
         }
@@ -138,7 +149,6 @@ namespace FairyGUI
         internal int _typed = -1;
 
         public Dictionary<string, string> templateVars { get; set; }
-        public Color color { get; set; } = Color.black;
 
         // The text as set, with any {name=default} placeholders kept.
         public override string text
@@ -272,15 +282,12 @@ namespace FairyGUI
         {
             if (item is GButton b && selectionMode != ListSelectionMode.None)
             {
-                if (selectionMode == ListSelectionMode.Single)
+                if (selectionMode == ListSelectionMode.MultipleSingleClick) b.selected = !b.selected;
+                else if (!b.selected)
                 {
-                    if (!b.selected)
-                    {
-                        ClearSelection();
-                        b.selected = true;
-                    }
+                    ClearSelection();
+                    b.selected = true;
                 }
-                else b.selected = !b.selected;
             }
             var type = context.type == "onRightClick" ? "onRightClickItem" : "onClickItem";
             PeekListener(type)?.Invoke(new EventContext { type = type, data = item, inputEvent = context.inputEvent, initiator = context.initiator }, false);
@@ -316,8 +323,8 @@ namespace FairyGUI
             get => _selectedIndex;
             set
             {
-                _selectedIndex = value >= 0 && value < _items.Length ? value : -1;
-                _text = _selectedIndex >= 0 ? _items[_selectedIndex] : "";
+                _selectedIndex = value;
+                _text = value >= 0 && value < _items.Length ? _items[value] : "";
             }
         }
 
@@ -349,10 +356,7 @@ namespace FairyGUI
     public class GScrollBar : GComponent { }
     public class GGroup : GObject { }
 
-    public class GGraph : GObject
-    {
-        public Color color { get; set; } = Color.white;
-    }
+    public class GGraph : GObject { }
 
     public class GImage : GObject
     {
@@ -389,7 +393,6 @@ namespace FairyGUI
         public string name { get; set; }
         public GComponent parent { get; }
         public int pageCount => _pageNames.Count;
-        public int previousIndex { get; private set; } = -1;
         public EventListener onChanged => Listener("onChanged");
 
         public int selectedIndex
@@ -409,9 +412,12 @@ namespace FairyGUI
             if (value < -1 || value >= _pageNames.Count)
                 throw new ArgumentOutOfRangeException(nameof(value), $"FairyGUI: controller '{name}' of '{parent?.name}' has {_pageNames.Count} pages, no index {value}");
             if (_selectedIndex == value) return;
-            previousIndex = _selectedIndex;
             _selectedIndex = value;
+            foreach (var b in _buttons) b.SetState(b.relatedPage == value);
         }
+
+        // Buttons whose selection follows a page of this controller (radio groups).
+        internal readonly List<GButton> _buttons = new List<GButton>();
 
         // An unknown page name selects page 0.
         public string selectedPage
@@ -421,8 +427,7 @@ namespace FairyGUI
         }
 
         public void SetSelectedPage(string value) => SetSelectedIndex(Math.Max(0, _pageNames.IndexOf(value)));
-        public string GetPageName(int index) => _pageNames[index];
-        public bool HasPage(string pageName) => _pageNames.Contains(pageName);
+        internal bool HasPage(string pageName) => _pageNames.Contains(pageName);
     }
 
     // A timeline of a duration with hook labels at times; nothing is animated. It advances with
