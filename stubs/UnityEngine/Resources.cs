@@ -89,12 +89,22 @@ namespace UnityEngine
         public static void UnloadUnusedAssets() { }
 
         // A reference held by a serialized field: an asset path.
+        // The prefab being read; a reference written "./<child path>" points into it.
+        static GameObject s_PrefabRoot;
+
         internal static Object LoadReference(string path, Type type)
         {
             if (string.IsNullOrEmpty(path)) return null;
-            var obj = Load(path, type);
+            var obj = path.StartsWith("./") && s_PrefabRoot != null ? InPrefab(path.Substring(2), type) : Load(path, type);
             if (obj == null) Debug.LogWarning($"Resources: no {type.Name} at '{path}'.");
             return obj;
+        }
+
+        static Object InPrefab(string childPath, Type type)
+        {
+            var t = childPath.Length == 0 ? s_PrefabRoot.transform : s_PrefabRoot.transform.Find(childPath);
+            if (t == null) return null;
+            return type == typeof(GameObject) ? t.gameObject : (Object)t.GetComponent(type);
         }
 
         internal static Type FindType(string name)
@@ -205,7 +215,16 @@ namespace UnityEngine
             var pending = new List<KeyValuePair<Component, JObject>>();
             var root = BuildNode(data, assetName, null, pending, key);
             s_Assets[key] = root;
-            foreach (var pair in pending) Serialization.Populate(pair.Key, pair.Value, key);
+            var outer = s_PrefabRoot;
+            s_PrefabRoot = root;
+            try
+            {
+                foreach (var pair in pending) Serialization.Populate(pair.Key, pair.Value, key);
+            }
+            finally
+            {
+                s_PrefabRoot = outer;
+            }
             return root;
         }
 
