@@ -28,6 +28,7 @@ namespace UnityEngine
                 catch (Exception e)
                 {
                     output.WriteLine($"error: {line}: {e.Message}");
+                    Console.Error.WriteLine(e);
                 }
             }
         }

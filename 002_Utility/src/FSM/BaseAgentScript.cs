@@ -58,7 +58,7 @@ namespace Utility.FSM
             FSMAgent.MoveTo(targetStateName, context);
         }
 
-        public void MoveTo(State target_0, State target_1, object context = null)
+        public void MoveTo(State target_0, State target_1, object context)
         {
             FSMAgent.MoveTo(target_0, target_1, context);
         }
