@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace FairyGUI
@@ -232,9 +233,12 @@ namespace FairyGUI
             return list;
         }
 
+        // Hidden objects are left out, and so are the unnamed (n<index>) images, graphs and groups
+        // that only decorate.
         static void DumpNode(StringBuilder sb, GObject o, int depth)
         {
             if (!o.visible) return;
+            if ((o is GImage || o is GGraph || o is GGroup) && Regex.IsMatch(o.name ?? "", @"^n\d+$")) return;
             sb.Append(' ', depth * 2);
             if (o.parent is GList owner) sb.Append('[').Append(owner.GetChildIndex(o)).Append("] ");
             sb.Append(o.GetType().Name);
@@ -248,6 +252,7 @@ namespace FairyGUI
                 _ => null,
             };
             if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "")).Append('"');
+            if (string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(o.icon)) sb.Append(" icon=").Append(o.icon);
             if (o is GProgressBar bar) sb.Append(" value=").Append(Num(bar.value)).Append('/').Append(Num(bar.max));
             if (o is GSlider slider) sb.Append(" value=").Append(Num(slider.value)).Append('/').Append(Num(slider.max));
             if (o is GList list) sb.Append(" selectedIndex=").Append(list.selectedIndex);

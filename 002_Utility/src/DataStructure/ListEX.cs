@@ -73,8 +73,13 @@ namespace Utility
             return new ReadOnlyCollection<T>(list as IList<T> ?? list.ToList());
         }
 
+        /// <summary>
+        /// Null items add nothing.
+        /// </summary>
         public static void AddRange<T>(this HashSet<T> set, IEnumerable<T> items)
         {
+            if (items == null)
+                return;
             foreach (var item in items)
                 set.Add(item);
         }
