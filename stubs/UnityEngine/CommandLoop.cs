@@ -86,7 +86,8 @@ namespace UnityEngine
                     foreach (var go in Object.FindObjectsOfType<GameObject>())
                     {
                         var p = go.transform.position;
-                        output.WriteLine(FormattableString.Invariant($"{PathOf(go.transform)} ({p.x:0.##}, {p.y:0.##}, {p.z:0.##})"));
+                        var yaw = Mathf.RoundToInt(go.transform.eulerAngles.y) % 360;
+                        output.WriteLine(FormattableString.Invariant($"{PathOf(go.transform)} ({p.x:0.##}, {p.y:0.##}, {p.z:0.##})") + (yaw != 0 ? $" rotation {yaw}" : ""));
                     }
                     return;
                 default:

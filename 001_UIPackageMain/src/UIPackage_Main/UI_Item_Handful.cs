@@ -106,19 +106,20 @@ namespace UIPackage_Main
         public void UpdateUI(Item item)
         {
             this.item = item;
-            // Each update resets the card to enabled; only ground and platform items can disable
+            // Each update resets the card to enabled; only tile group items can disable
             // it.
             enabled = true;
             switch (item.Category)
             {
                 case Item.Categorys.Ground:
                 case Item.Categorys.Platform:
+                case Item.Categorys.TileGroup:
                     DataSystem.TextSetting textSetting = null;
                     Main.Game.LanguageSetting?.Texts_TileGroup.
                         TryGetValue(item.SettingName, out textSetting);
                     m_Label_Name.text = textSetting?.ShowName ?? item.SettingName;
                     m_Label_Desc.text = textSetting?.Description_Effect ?? item.SettingName + "_Description";
-                    // Ground and platform cards are disabled while the game forbids placing
+                    // Tile group cards are disabled while the game forbids placing
                     // tile groups; a missing value counts as false.
                     enabled = !Main.Game.Context.GetValue(
                         F_Game.Game_CannotPlaceTileGroup)
