@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -156,5 +158,61 @@ namespace Game.Tests
             Assert.Contains("Label_Name \"Ground_1x1\"", output);
             Assert.Equal(3, output.Split("Controller_CardType=TileGroup").Length - 2);
         }
+    
+        [Fact]
+        public void EquipmentIsEquippedAndUnequippedByClickAndByDrag()
+        {
+            const string slot = View + "UIPanel_Building/List_EquipmentSlots/";
+            var output = Run("point 2 0", "lclick", "key U", "click " + View + "UIPanel_Backpack/List/0", "click " + slot + "0", "ui",
+                "rclick " + slot + "0", "ui", "drag " + View + "UIPanel_Backpack/List/0 " + slot + "1", "ui");
+            var dumps = output.Split("GRoot GRoot");
+            Assert.Contains("GTextField Label_Attack \"Attack 15\"", dumps[1]);
+            Assert.Contains("[0] UI_EquipmentSlot EquipmentSlot icon=ui://UIPackage_Main/Image_Chip", dumps[1]);
+            Assert.Contains("GTextField Label_Attack \"Attack 10\"", dumps[2]);
+            Assert.Contains("GTextField Label_Attack \"Attack 15\"", dumps[3]);
+        }
+
+        [Fact]
+        public void PluginRewardIsOfferedRefreshedAndTaken()
+        {
+            var output = new GameProcess().Run(MainMenuTests.StartGame.Concat(new[] { "ui",
+                "click " + View + "UIPanel_SystemPluginReward/Button_Refresh", "ui",
+                "click " + View + "UIPanel_SystemPluginReward/list/0", "click " + View + "UIPanel_SystemPluginReward/Button_Confirm",
+                "key I", "ui" }).ToArray());
+            var dumps = output.Split("GRoot GRoot");
+            Assert.Matches("\\[2\\] UI_SystemPlugin SystemPlugin", dumps[1]);
+            Assert.Contains("GButton Button_Refresh enabled=false", dumps[2]);
+            var taken = Regex.Match(dumps[2], "\\[0\\] UI_SystemPlugin SystemPlugin (\"\\w+\")").Groups[1].Value;
+            Assert.Contains("[0] UI_Button_SystemPluginItem Button_SystemPluginItem " + taken, dumps[3]);
+            Assert.DoesNotContain("UIPanel_SystemPluginReward", dumps[3]);
+        }
+
+        [Fact]
+        public void BattleStartsOnlyWhenTheMapAllowsIt()
+        {
+            var output = new GameProcess().Run(Setup.Take(5).Concat(new[] { "key Space", "wait 2", "ui" })
+                .Concat(Setup.Skip(5)).Concat(new[] { "key Space", "wait 2", "ui" }).ToArray());
+            var dumps = output.Split("GRoot GRoot");
+            Assert.Contains("UI_Button_StartBattle Btn_StartBattle button=up Controller_HasDrawnCard=p0 enabled=false", dumps[1]);
+            Assert.DoesNotContain("UIView_Game_Battle", dumps[1]);
+            Assert.Contains("UI_UIView_Game_Battle UIView_Game_Battle", dumps[2]);
+            Assert.Contains("Controller_LevelOrTime=Time", dumps[2]);
+        }
+
+        [Fact]
+        public void FogOpensAroundWhatWasPlacedWhenConstructionEnds()
+        {
+            var game = new GameProcess();
+            const string save = "click UIView_Game/Btn_Option\nclick UIView_GameSetting/Btn_MainMenu";
+            Run(game, save);
+            Assert.True(Fogged(game, 4, 0));
+            game.Run("click UIView_MainMenu/Btn_ContinueGame/Btn_ConcreteItem", "wait 1", "key Space", "wait 20", save);
+            Assert.Contains("_levelSetting\": \"Level_2\"", game.File("Save/GameData"));
+            Assert.False(Fogged(game, 4, 0));
+        }
+
+        static bool Fogged(GameProcess game, int x, int y) =>
+            JsonDocument.Parse(game.File("Save/GameData")).RootElement.GetProperty("terrainData").GetProperty("foggedTiles")
+                .EnumerateArray().Any(t => t.GetProperty("x").GetInt32() == x && t.GetProperty("y").GetInt32() == y);
     }
 }

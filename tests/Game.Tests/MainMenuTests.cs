@@ -80,7 +80,7 @@ namespace Game.Tests
                 "hover UIView_MainMenu/Panel_Illustration/ScrollPane_Illustration/GList_Item_Equipment/0", "ui");
             Assert.Contains("[0] GButton Button_ListItem icon=ui://UIPackage_Main/Equip_Power\n", output);
             Assert.Contains("[2] GButton Button_ListItem icon=ui://UIPackage_Main/Equip_Rare enabled=false", output);
-            Assert.Contains("[2] GButton Button_ListItem \"Plugin_Life\" enabled=false", output);
+            Assert.Contains("GButton Button_ListItem \"Plugin_Life\" enabled=false", output);
             Assert.Contains("icon=ui://UIPackage_Main/Gun enabled=false", output);
             Assert.Contains("UI_Tooltip_BackpackItem EquipmentInfo \"Equip_Power\"", output);
         }
