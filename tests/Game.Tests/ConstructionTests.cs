@@ -8,7 +8,7 @@ namespace Game.Tests
     public class ConstructionTests
     {
         /// <summary>
-        /// A new game at difficulty 0, the plugin reward taken, then the core at (1,1), the spawner at
+        /// A new game at difficulty 0, the plugin reward passed over, then the core at (1,1), the spawner at
         /// (-1,-1), two platforms at (2,0) and (2,1) carrying the Gun and the Cannon.
         /// </summary>
         public static readonly string[] Setup =
@@ -16,7 +16,6 @@ namespace Game.Tests
             "click UIView_MainMenu/Btn_Start/Btn_ConcreteItem",
             "click UIPanel_ConfirmPopup/Button_No",
             "wait 1",
-            "click UIView_Game_Construction/UIPanel_SystemPluginReward/list/0",
             "click UIView_Game_Construction/UIPanel_SystemPluginReward/Button_Confirm",
             "click UIView_Game_Construction/UIPanel_Items/List/0",
             "point 1 1",
@@ -190,8 +189,8 @@ namespace Game.Tests
         [Fact]
         public void BattleStartsOnlyWhenTheMapAllowsIt()
         {
-            var output = new GameProcess().Run(Setup.Take(5).Concat(new[] { "key Space", "wait 2", "ui" })
-                .Concat(Setup.Skip(5)).Concat(new[] { "key Space", "wait 2", "ui" }).ToArray());
+            var output = new GameProcess().Run(Setup.Take(4).Concat(new[] { "key Space", "wait 2", "ui" })
+                .Concat(Setup.Skip(4)).Concat(new[] { "key Space", "wait 2", "ui" }).ToArray());
             var dumps = output.Split("GRoot GRoot");
             Assert.Contains("UI_Button_StartBattle Btn_StartBattle button=up Controller_HasDrawnCard=p0 enabled=false", dumps[1]);
             Assert.DoesNotContain("UIView_Game_Battle", dumps[1]);
