@@ -31,6 +31,8 @@ public static class Program
         main.AddComponent<AudioSource>();
         var mainBehaviour = main.AddComponent<global::Main>();
         mainBehaviour.gameCamera = camera.AddComponent<GameCamera>();
+        mainBehaviour.gameCamera.range_min = new Vector2(-10, -10);
+        mainBehaviour.gameCamera.range_max = new Vector2(10, 10);
         mainBehaviour.terrainObject = new GameObject("Terrain").AddComponent<TerrainObject>();
     }
 }

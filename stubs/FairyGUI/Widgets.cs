@@ -103,29 +103,35 @@ namespace FairyGUI
         internal override void AfterConstruct() => _buttonController = GetController("button");
 
         // Down effect is visual only; clickCall also runs a click (bubbling onClick).
+        // A click made by code: the button changes its state as a user click would; onClick is
+        // dispatched only with clickCall.
         public void FireClick(bool downEffect, bool clickCall = false)
         {
             if (clickCall) UIHost.DispatchClick(this, 0);
+            else ChangeStateOnClick();
         }
 
         internal override void OnBubble(EventContext context)
         {
-            if (context.type == "onClick" && changeStateOnClick)
-            {
-                if (mode == ButtonMode.Check)
-                {
-                    selected = !_selected;
-                    onChanged.Call();
-                }
-                else if (mode == ButtonMode.Radio && !_selected)
-                {
-                    selected = true;
-                    onChanged.Call();
-                }
-                else if (mode == ButtonMode.Common && relatedController != null)
-                    relatedController.selectedIndex = relatedPage;
-            }
+            if (context.type == "onClick") ChangeStateOnClick();
             base.OnBubble(context);
+        }
+
+        void ChangeStateOnClick()
+        {
+            if (!changeStateOnClick) return;
+            if (mode == ButtonMode.Check)
+            {
+                selected = !_selected;
+                onChanged.Call();
+            }
+            else if (mode == ButtonMode.Radio && !_selected)
+            {
+                selected = true;
+                onChanged.Call();
+            }
+            else if (mode == ButtonMode.Common && relatedController != null)
+                relatedController.selectedIndex = relatedPage;
         }
     }
 

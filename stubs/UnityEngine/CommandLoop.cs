@@ -72,6 +72,13 @@ namespace UnityEngine
                     Input.SetMousePosition(new Vector3(screen.x, screen.y, 0));
                     UIHost.Hover(null);
                     break;
+                case "mouse":
+                    Input.SetMousePosition(new Vector3(Number(1), Number(2), 0));
+                    UIHost.Hover(null);
+                    break;
+                case "scroll":
+                    Input.SetScrollDelta(new Vector2(0, Number(1)));
+                    break;
                 case "key":
                     var keys = words.Skip(1).Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray();
                     foreach (var key in keys)

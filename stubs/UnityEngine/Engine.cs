@@ -338,7 +338,8 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Pending = new HashSet<KeyCode>();
         static readonly bool[] s_MouseButtons = new bool[7];
 
-        public static Vector3 mousePosition { get; private set; }
+        // The pointer starts in the middle of the screen.
+        public static Vector3 mousePosition { get; private set; } = new Vector3(Screen.width / 2, Screen.height / 2, 0);
         public static Vector2 mouseScrollDelta { get; private set; }
 
         public static bool GetKey(KeyCode key) =>
