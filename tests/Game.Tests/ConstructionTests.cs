@@ -166,7 +166,7 @@ namespace Game.Tests
                 "rclick " + slot + "0", "ui", "drag " + View + "UIPanel_Backpack/List/0 " + slot + "1", "ui");
             var dumps = output.Split("GRoot GRoot");
             Assert.Contains("GTextField Label_Attack \"Attack 15\"", dumps[1]);
-            Assert.Contains("[0] UI_EquipmentSlot EquipmentSlot icon=ui://UIPackage_Main/Image_Chip", dumps[1]);
+            Assert.Contains("[0] UI_EquipmentSlot EquipmentSlot icon=ui://UIPackage_Main/Equip_Power", dumps[1]);
             Assert.Contains("GTextField Label_Attack \"Attack 10\"", dumps[2]);
             Assert.Contains("GTextField Label_Attack \"Attack 15\"", dumps[3]);
         }

@@ -77,9 +77,9 @@ namespace Game.Tests
         public void CodexListsTheSavedStatisticsAndShowsTooltips()
         {
             var output = new GameProcess().Run("click UIView_MainMenu/Btn_Illustration/Btn_ConcreteItem",
-                "hover UIView_MainMenu/Panel_Illustration/ScrollPane_Illustration/GList_Item_Equipment/0", "ui");
-            Assert.Contains("[0] GButton Button_ListItem icon=ui://UIPackage_Main/Equip_Power\n", output);
-            Assert.Contains("[2] GButton Button_ListItem icon=ui://UIPackage_Main/Equip_Rare enabled=false", output);
+                "hover UIView_MainMenu/Panel_Illustration/ScrollPane_Illustration/GList_Item_Equipment/2", "ui");
+            Assert.Contains("[2] GButton Button_ListItem icon=ui://UIPackage_Main/Equip_Power\n", output);
+            Assert.Contains("[4] GButton Button_ListItem icon=ui://UIPackage_Main/Equip_Rare enabled=false", output);
             Assert.Contains("GButton Button_ListItem \"Plugin_Life\" enabled=false", output);
             Assert.Contains("icon=ui://UIPackage_Main/Gun enabled=false", output);
             Assert.Contains("UI_Tooltip_BackpackItem EquipmentInfo \"Equip_Power\"", output);
