@@ -62,11 +62,13 @@ namespace Game.Tests
         {
             var output = new GameProcess().Run(ConstructionTests.Setup.Take(10).Concat(new[] {
                 "click " + View + "UIPanel_Items/List/1", "point 2 0", "lclick", "rclick", "click " + View + "UIPanel_Items/List/2", "point 2 0", "lclick",
-                "click " + View + "Btn_BuyGround", "rclick", "point 2 0", "lclick", "click " + View + "UIPanel_Building/GList_Functions/0", "rclick",
+                "click " + View + "Btn_BuyGround", "rclick", "point 2 0", "lclick", "click " + View + "UIPanel_Building/GList_Functions/0",
+                "key U", "click " + View + "UIPanel_Backpack/List/0", "click " + View + "UIPanel_Building/List_EquipmentSlots/0", "ui", "rclick",
                 "key Space", "wait 1.5", "ui", "wait 8", "ui" }).ToArray());
             var dumps = Dumps(output);
-            Assert.Contains("UI_Label_HP Label_HP value=50/50", dumps[1]);
-            Assert.Contains("GLabel Label_Currency \"14\"", dumps[2]);
+            Assert.Matches("EquipmentSlot icon=ui://UIPackage_Main/Equip_Power\\s+GTextField label_lifetime \"5\"", dumps[1]);
+            Assert.Contains("UI_Label_HP Label_HP value=50/50", dumps[2]);
+            Assert.Contains("GLabel Label_Currency \"14\"", dumps[3]);
         }
 
         [Fact]
