@@ -77,10 +77,10 @@ namespace Game.Tests
             var game = new GameProcess();
             const string backpack = "click " + View + "UIPanel_Backpack/List/";
             const string pick = "click Panel_ChooseTurret/GList_Equipment/";
-            var output = ConstructionTests.Run(game, "key Space", "wait 9", "key U",
+            var output = ConstructionTests.Run(game, new[] { "key Space", "wait 9", "key U",
                 backpack + "2", "ui", pick + "0", "click Panel_ChooseTurret/Button_1", "key U", "key U", "ui",
                 backpack + "2", pick + "0", "ui", pick + "1", "click Panel_ChooseTurret/Button_1", "key U", "key U", "ui",
-                backpack + "1", pick + "2", "click Panel_ChooseTurret/Button_1", ToMainMenu[0], ToMainMenu[1], ToMainMenu[2]);
+                backpack + "1", pick + "2", "click Panel_ChooseTurret/Button_1" }.Concat(ToMainMenu).ToArray());
             var dumps = Dumps(output);
             Assert.Contains("Panel_ChooseTurret \"选择要复制的装备\"", dumps[1]);
             Assert.DoesNotContain("icon=ui://UIPackage_Main/20", dumps[2]);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Utility.Pattern.Pooling;
 
 namespace Utility.PoolSystem
@@ -10,32 +9,23 @@ namespace Utility.PoolSystem
     /// </summary>
     public abstract class BasePool<T> where T : class
     {
-        private readonly Stack<T> items = new Stack<T>();
+        private readonly SimplePool<T> items;
+
+        protected BasePool()
+        {
+            items = new SimplePool<T>(Create);
+        }
 
         protected abstract T Create();
 
         public (T Obj, PRef<T> ObjRef) Spawn(Action<T> onSpawn)
         {
-            T obj;
-            if (items.Count > 0)
-            {
-                obj = items.Pop();
-            }
-            else
-            {
-                obj = Create();
-                (obj as IPoolCallbackFull)?.OnCreate();
-            }
-            (obj as IPoolCallback)?.OnSpawn();
+            T obj = items.Spawn();
             onSpawn?.Invoke(obj);
             return (obj, new PRef<T>(this, obj));
         }
 
-        public void Despawn(T obj)
-        {
-            (obj as IPoolCallback)?.OnDespawn();
-            items.Push(obj);
-        }
+        public void Despawn(T obj) => items.Despawn(obj);
     }
 }
 
