@@ -54,7 +54,7 @@ namespace FairyGUI
             return ctx;
         }
 
-        // A hook run at each step of bubbling before the listeners (GList item clicks).
+        // A hook run at each step of bubbling before the listeners (a button changing its state).
         internal virtual void OnBubble(EventContext context) { }
     }
 

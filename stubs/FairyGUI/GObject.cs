@@ -44,8 +44,6 @@ namespace FairyGUI
         public bool enabled { get; set; } = true;
         public float alpha { get => _alpha; set => _alpha = Mathf.Clamp01(value); }
         public float rotation { get; set; }
-        public Vector2 pivot { get; set; }
-
         public float x { get; set; }
         public float y { get; set; }
         public Vector2 xy { get => new Vector2(x, y); set => SetXY(value.x, value.y); }
@@ -90,7 +88,6 @@ namespace FairyGUI
         public DisplayObject displayObject => _displayObject ??= NewDisplayObject();
         internal virtual DisplayObject NewDisplayObject() => new DisplayObject(this);
 
-        public GComponent asCom => this as GComponent;
         public GButton asButton => this as GButton;
         public GTextField asTextField => this as GTextField;
         public GMovieClip asMovieClip => this as GMovieClip;
@@ -122,11 +119,6 @@ namespace FairyGUI
         public void MakeFullScreen() => SetSize(GRoot.inst.width, GRoot.inst.height);
 
         // No scaling or rotation is modelled: local and global differ by the sum of the positions.
-        public Vector2 LocalToGlobal(Vector2 pt)
-        {
-            for (var o = this; o != null; o = o._parent) pt += new Vector2(o.x, o.y);
-            return pt;
-        }
 
         public Vector2 GlobalToLocal(Vector2 pt)
         {
@@ -145,12 +137,6 @@ namespace FairyGUI
             GTween.KillTweens(this);
         }
 
-        // Clicks and right clicks reaching an item of a list let the list select it first.
-        internal override void OnBubble(EventContext context)
-        {
-            if (_parent is GList list && (context.type == "onClick" || context.type == "onRightClick"))
-                list.OnItemClick(this, context);
-        }
     }
 
     public class GComponent : GObject
@@ -210,7 +196,7 @@ namespace FairyGUI
             return child;
         }
 
-        public GObject RemoveChildAt(int index, bool dispose = false)
+        public virtual GObject RemoveChildAt(int index, bool dispose = false)
         {
             var child = GetChildAt(index);
             bool wasOnStage = child.onStage;

@@ -161,13 +161,12 @@ namespace FairyGUI
         public Vector2 vec2 { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
     }
 
-    // Interpolates with FairyGUI's default ease (quadratic out) over unscaled time, unless
-    // SetIgnoreEngineTimeScale(false).
+    // Interpolates with FairyGUI's default ease (quadratic out) over unscaled time.
     public class GTweener
     {
         internal readonly TweenValue start = new TweenValue(), end = new TweenValue();
-        internal float duration, delay, elapsed;
-        internal bool ignoreTimeScale = true, killed;
+        internal float duration, elapsed;
+        internal bool killed;
         internal object target;
         internal TweenPropType prop;
         GTweenCallback _onComplete;
@@ -185,18 +184,6 @@ namespace FairyGUI
         public GTweener OnComplete(GTweenCallback callback)
         {
             _onComplete = callback;
-            return this;
-        }
-
-        public GTweener SetDelay(float value)
-        {
-            delay = value;
-            return this;
-        }
-
-        public GTweener SetIgnoreEngineTimeScale(bool value)
-        {
-            ignoreTimeScale = value;
             return this;
         }
 
@@ -224,9 +211,8 @@ namespace FairyGUI
         internal void Advance()
         {
             if (killed) return;
-            elapsed += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-            if (elapsed < delay) return;
-            float t = duration <= 0 ? 1 : Mathf.Clamp01((elapsed - delay) / duration);
+            elapsed += Time.unscaledDeltaTime;
+            float t = duration <= 0 ? 1 : Mathf.Clamp01(elapsed / duration);
             Set(t);
             _onUpdate?.Invoke(this);
             if (t >= 1 && !killed)

@@ -240,11 +240,23 @@ namespace FairyGUI
         {
             bool isNew = child._parent != this;
             base.AddChildAt(child, index);
-            if (isNew && child is GButton b)
+            if (!isNew) return child;
+            if (child is GButton b)
             {
                 b.selected = false;
                 b.changeStateOnClick = false;
             }
+            // An item's clicks and right clicks, whoever calls them, are the list's item clicks.
+            child.onClick.Add(ClickItem);
+            child.onRightClick.Add(ClickItem);
+            return child;
+        }
+
+        public override GObject RemoveChildAt(int index, bool dispose = false)
+        {
+            var child = base.RemoveChildAt(index, dispose);
+            child.onClick.Remove(ClickItem);
+            child.onRightClick.Remove(ClickItem);
             return child;
         }
 
@@ -284,8 +296,9 @@ namespace FairyGUI
             height = h;
         }
 
-        internal void OnItemClick(GObject item, EventContext context)
+        void ClickItem(EventContext context)
         {
+            var item = (GObject)context.sender;
             if (item is GButton b && selectionMode != ListSelectionMode.None)
             {
                 if (selectionMode == ListSelectionMode.MultipleSingleClick) b.selected = !b.selected;
@@ -432,7 +445,6 @@ namespace FairyGUI
             set => selectedIndex = Math.Max(0, _pageNames.IndexOf(value));
         }
 
-        public void SetSelectedPage(string value) => SetSelectedIndex(Math.Max(0, _pageNames.IndexOf(value)));
         internal bool HasPage(string pageName) => _pageNames.Contains(pageName);
     }
 

@@ -94,11 +94,6 @@ namespace Steamworks
         private static readonly HashSet<string> unlocked = new HashSet<string>();
         private static readonly HashSet<string> changed = new HashSet<string>();
 
-        /// <summary>
-        /// Unlocked achievements as the service holds them after the last store.
-        /// </summary>
-        public static readonly HashSet<string> Stored = new HashSet<string>();
-
         private static ulong GameID => (ulong)new CGameID(SteamUtils.GetAppID());
 
         public static bool RequestCurrentStats()
@@ -128,14 +123,7 @@ namespace Steamworks
             foreach (var name in changed)
             {
                 if (unlocked.Contains(name))
-                {
-                    Stored.Add(name);
                     Callback<UserAchievementStored_t>.Post(new UserAchievementStored_t { m_nGameID = GameID, m_rgchAchievementName = name });
-                }
-                else
-                {
-                    Stored.Remove(name);
-                }
             }
             changed.Clear();
             Callback<UserStatsStored_t>.Post(new UserStatsStored_t { m_nGameID = GameID, m_eResult = EResult.k_EResultOK });

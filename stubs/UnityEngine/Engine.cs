@@ -83,13 +83,13 @@ namespace UnityEngine
                 Activate(child.m_GameObject);
         }
 
+        // The object left the active hierarchy: its behaviours and those of its active children.
         static void Deactivate(GameObject go)
         {
-            if (!go.m_ActiveSelf) return;
             foreach (var c in go.m_Components.ToArray())
                 if (c is MonoBehaviour mb) mb.DisableFromHierarchy();
             foreach (var child in go.transform.m_Children.ToArray())
-                Deactivate(child.m_GameObject);
+                if (child.m_GameObject.m_ActiveSelf) Deactivate(child.m_GameObject);
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)
@@ -293,7 +293,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; } = Frame;
         public static float unscaledDeltaTime { get; private set; } = Frame;
         public static float time => (float)s_Time;
-        public static float unscaledTime => (float)s_UnscaledTime;
         public static float timeSinceLevelLoad => (float)s_Time;
         // The fixed step is the frame itself here (fixed 60 frames per second).
         public static float fixedUnscaledDeltaTime => Frame;
@@ -444,7 +443,6 @@ namespace UnityEngine
         public static bool isPlaying => true;
         // GAME_DATA_DIR, default ./GameData, made absolute against the current directory.
         public static string streamingAssetsPath => DataDir;
-        public static string persistentDataPath => DataDir;
         static string DataDir
         {
             get
@@ -462,7 +460,6 @@ namespace UnityEngine
     {
         static System.Random s_Random = new System.Random(0);
         public static float value => (float)s_Random.NextDouble();
-        public static void InitState(int seed) => s_Random = new System.Random(seed);
     }
 
     public struct LayerMask

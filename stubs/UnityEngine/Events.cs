@@ -27,15 +27,12 @@ namespace UnityEngine.Events
         }
 
         protected Delegate[] Calls => m_Listeners.ToArray();
-
-        public void RemoveAllListeners() => m_Listeners.Clear();
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in Calls) call(arg0);
@@ -46,7 +43,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (UnityAction<T0, T1> call in Calls) call(arg0, arg1);
@@ -57,7 +53,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
             foreach (UnityAction<T0, T1, T2> call in Calls) call(arg0, arg1, arg2);

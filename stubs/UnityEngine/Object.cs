@@ -70,7 +70,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => PlayerLoop.ScheduleDestroy(obj, 0f);
         public static void Destroy(Object obj, float t) => PlayerLoop.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => PlayerLoop.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) { }
 
         // Live scene objects only (no prefab templates, nothing inactive).
@@ -86,7 +85,6 @@ namespace UnityEngine
             }
             return result.ToArray();
         }
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
     }
 
     public sealed class GameObject : Object
@@ -110,7 +108,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)m_Components[0];
-        public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy
         {
             get

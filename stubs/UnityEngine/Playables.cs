@@ -227,11 +227,6 @@ namespace UnityEngine.Playables
             node.weights[inputIndex] = weight;
         }
 
-        public static float GetInputWeight<U>(this U playable, int inputIndex) where U : struct, IPlayable
-        {
-            var node = Node(playable);
-            return node != null && inputIndex >= 0 && inputIndex < node.weights.Count ? node.weights[inputIndex] : 0f;
-        }
 
         public static double GetDuration<U>(this U playable) where U : struct, IPlayable => Node(playable)?.duration ?? 0;
         public static void SetDuration<U>(this U playable, double value) where U : struct, IPlayable

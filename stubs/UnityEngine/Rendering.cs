@@ -20,16 +20,12 @@ namespace UnityEngine
 
         [SerializeField] float m_FieldOfView = 60f;
         [SerializeField] float m_NearClipPlane = 0.3f;
-        [SerializeField] float m_FarClipPlane = 1000f;
 
         public Camera()
         {
             lock (s_All) s_All.Add(this);
         }
 
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
-        public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
 
         // The first enabled camera on an active object.
         public static Camera main
@@ -108,8 +104,6 @@ namespace UnityEngine
 
         public void SetColor(int nameID, Color value) => m_Values[nameID] = value;
         public void SetFloat(int nameID, float value) => m_Values[nameID] = value;
-        public Color GetColor(int nameID) => m_Values.TryGetValue(nameID, out var v) && v is Color c ? c : default;
-        public float GetFloat(int nameID) => m_Values.TryGetValue(nameID, out var v) && v is float f ? f : 0f;
         public void Clear() => m_Values.Clear();
     }
 

@@ -26,18 +26,8 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> s_Placeholders = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 
-        // The folder the asset paths are relative to; setting it forgets what was loaded.
-        public static string Root
-        {
-            get => s_Root ??= Path.Combine(AppContext.BaseDirectory, "Resources");
-            set
-            {
-                s_Root = value;
-                s_Index = null;
-                s_Assets.Clear();
-                s_Placeholders.Clear();
-            }
-        }
+        // The folder the asset paths are relative to.
+        public static string Root => s_Root ??= Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path) => Load(path, typeof(Object));

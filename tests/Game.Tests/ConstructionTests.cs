@@ -8,7 +8,7 @@ namespace Game.Tests
     public class ConstructionTests
     {
         /// <summary>
-        /// A new game at difficulty 0, the plugin reward passed over, then the core at (1,1), the spawner at
+        /// A new game at difficulty 0, the plugin reward passed over, then the core (picked by key 1) at (1,1), the spawner at
         /// (-1,-1), two platforms at (2,0) and (2,1) carrying the Gun and the Cannon.
         /// </summary>
         public static readonly string[] Setup =
@@ -17,7 +17,7 @@ namespace Game.Tests
             "click UIPanel_ConfirmPopup/Button_No",
             "wait 1",
             "click UIView_Game_Construction/UIPanel_SystemPluginReward/Button_Confirm",
-            "click UIView_Game_Construction/UIPanel_Items/List/0",
+            "key Alpha1",
             "point 1 1",
             "lclick",
             "click UIView_Game_Construction/UIPanel_Items/List/0",

@@ -54,13 +54,14 @@ namespace Game.Tests
         public void MainMenuFromSettingsSavesAndContinueResumesTheRun()
         {
             var game = new GameProcess();
-            game.Run(StartGame.Concat(new[] { "click UIView_Game/Btn_Option", "click UIView_GameSetting/Btn_MainMenu", "wait 1" }).ToArray());
+            var output = ConstructionTests.Run(game, "click UIView_Game/Btn_Option", "click UIView_GameSetting/Btn_MainMenu", "wait 1", "ui");
             Assert.Contains("\"_levelSetting\": \"Level_1\"", game.File("Save/GameData"));
+            Assert.DoesNotContain("Label_BuildingHeadBar", output.Substring(output.LastIndexOf("GRoot GRoot")));
 
-            var output = game.Run("ui", "click UIView_MainMenu/Btn_ContinueGame/Btn_ConcreteItem", "wait 1", "ui");
+            output = game.Run("ui", "click UIView_MainMenu/Btn_ContinueGame/Btn_ConcreteItem", "wait 1", "ui");
             Assert.Contains("UI_Button_ContinueGame Btn_ContinueGame \"继续游戏\" button=up Controller_SubItem=p0\n      GButton Btn_ConcreteItem\n", output);
             Assert.Contains("TextField_Level \"Level 1\"", output);
-            Assert.Contains("Label_Name \"Core\"", output);
+            Assert.Contains("Label_BuildingHeadBar \"Core\"", output);
         }
 
         [Fact]
