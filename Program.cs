@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UISystem;
 using UnityEngine;
 using Utility.TaskSystem;
@@ -33,6 +34,7 @@ public static class Program
         mainBehaviour.gameCamera = camera.AddComponent<GameCamera>();
         mainBehaviour.gameCamera.range_min = new Vector2(-10, -10);
         mainBehaviour.gameCamera.range_max = new Vector2(10, 10);
+        mainBehaviour.gameCamera.depressionAngle_List = new List<float> { 65, 80 };
         mainBehaviour.terrainObject = new GameObject("Terrain").AddComponent<TerrainObject>();
     }
 }

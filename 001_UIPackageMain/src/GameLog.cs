@@ -14,6 +14,7 @@ public class GameLog
 {
     private readonly List<string> lines = new List<string>();
     private string fileName;
+    private int battleLevelNumber;
 
     private void Log(string line)
     {
@@ -41,8 +42,16 @@ public class GameLog
     public void RecordGiveUp() => Log("Give up");
     public void ConstructionStart() => Log($"Level {Main.Game.Data.LevelNumber} construction start");
     public void ConstructionEnd() => Log($"Level {Main.Game.Data.LevelNumber} construction end");
-    public void BattleStart() => Log($"Level {Main.Game.Data.LevelNumber} battle start");
-    public void BattleEnd() => Log($"Level {Main.Game.Data.LevelNumber} battle end, life {Main.Game.Data.Life}");
+    public void BattleStart()
+    {
+        battleLevelNumber = Main.Game.Data.LevelNumber;
+        Log($"Level {battleLevelNumber} battle start");
+    }
+
+    /// <summary>
+    /// Names the level of the battle that started: the level number has moved on by now.
+    /// </summary>
+    public void BattleEnd() => Log($"Level {battleLevelNumber} battle end, life {Main.Game.Data.Life}");
     public void RecordPurchaseGround(int cost) => Log($"Purchase ground, cost {cost}");
     public void RecordSupply(IEnumerable<BuildingSetting> cards, BuildingSetting taken) => Log($"Supply [{Names(cards)}], took {taken?.SettingName}");
     public void RecordSupplyUpgrade(int level, int cost) => Log($"Supply level {level}, cost {cost}");

@@ -5,6 +5,7 @@ using EquipmentSystem;
 using Fields;
 using Newtonsoft.Json;
 using SystemPluginSystem;
+using UISystem;
 using Utility.DataSystem;
 
 /// <summary>
@@ -40,6 +41,7 @@ public class Inventory
         else
             items.Add(new Item(setting));
         StatisticsManager.Set_Building_hasMet(setting.SettingName, true);
+        Refresh();
     }
 
     public void Add(TileGroupSetting setting)
@@ -51,6 +53,7 @@ public class Inventory
             item.Count++;
         else
             items.Add(new Item(setting));
+        Refresh();
     }
 
     /// <summary>
@@ -59,9 +62,12 @@ public class Inventory
     public void Add(Equipment equipment, bool isNewlyGained)
     {
         equipments.Add(equipment);
+        Refresh();
         if (!isNewlyGained)
             return;
         Equipment_LastGained = equipment;
+        if (InGame)
+            UIManager.Inst.UIView_Game_Construction.ShowGainNewEquipmentNotification();
         StatisticsManager.Set_PerEquipment_hasMet(equipment.Setting.SettingName, true);
         if (SaveCenter.Data.PlayerData.currentStatisticsGame is { } statisticsGame)
             statisticsGame.EquipmentGainCount++;
@@ -77,13 +83,17 @@ public class Inventory
         Main.Game.Context.InvokeEvent(Events_Game.Game_OnGainSystemPlugin);
     }
 
-    public void Remove(Equipment equipment) => equipments.Remove(equipment);
+    public void Remove(Equipment equipment)
+    {
+        equipments.Remove(equipment);
+        Refresh();
+    }
 
     public void Remove(EquipmentSetting setting)
     {
         var equipment = equipments.FirstOrDefault(e => e.Setting == setting);
         if (equipment != null)
-            equipments.Remove(equipment);
+            Remove(equipment);
     }
 
     public void Remove(BuildingSetting setting) => Remove(GetItem(setting));
@@ -98,6 +108,7 @@ public class Inventory
         item.Count -= count;
         if (item.Count <= 0)
             items.Remove(item);
+        Refresh();
     }
 
     public Item GetItem(BuildingSetting setting) => items.FirstOrDefault(item => item.BuildingSetting == setting);
@@ -109,5 +120,22 @@ public class Inventory
         equipments.Clear();
         systemPlugins.Clear();
         Equipment_LastGained = null;
+        Refresh();
+    }
+
+    /// <summary>
+    /// True while a game runs: its construction view is up, in the construction and the battle.
+    /// </summary>
+    private static bool InGame => Main.FSMAgent.FSMAgent.IsIn(FSM_Main.State_Game_Construction.s_construction.UpperState);
+
+    /// <summary>
+    /// The hand and the backpack list show each change of the inventory at once.
+    /// </summary>
+    private static void Refresh()
+    {
+        if (!InGame)
+            return;
+        UIManager.Inst.UIView_Game_Construction.Update_UIPanel_HandfulItems();
+        UIManager.Inst.UIView_Game_Construction.Update_UIPanel_Backpack();
     }
 }

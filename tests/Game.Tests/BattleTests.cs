@@ -84,14 +84,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CameraMovesTurnsZoomsCentresAndScrollsAtTheEdge()
+        public void CameraMovesTurnsZoomsCentresTiltsAndScrollsAtTheEdge()
         {
-            var output = new GameProcess().Run(Setup("scene", "key W", "key Q", "scroll 1", "frames 1", "scene", "key H", "scene", "mouse 1919 500", "wait 0.5", "scene"));
+            var output = new GameProcess().Run(Setup("scene", "key W", "key Q", "scroll 1", "frames 1", "scene", "key H", "scene", "key Mouse2", "scene", "key Mouse2", "mouse 1919 500", "wait 0.5", "scene"));
             var camera = Regex.Matches(output, "\nGameCamera (.*)").Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal("(0, 5, -2.33)", camera[0]);
             Assert.Matches(@"\([-\d.]+, 4, [-\d.]+\) rotation 45", camera[1]);
             Assert.Equal("(0, 5, -2.33)", camera[2]);
-            Assert.Equal("(1.5, 5, -2.33)", camera[3]);
+            Assert.Equal("(0, 5, -0.88)", camera[3]);
+            Assert.Equal("(1.5, 5, -2.33)", camera[4]);
         }
 
         [Fact]
@@ -140,18 +141,30 @@ namespace Game.Tests
             "click UIView_Game_Construction/UIPanel_Items/List/1", "point 2 1", "lclick",
         };
 
+        /// <summary>
+        /// Difficulty 2 is won through its test level; the final challenge that it unlocks has none, so it is
+        /// won when its last level (the boss, with its debut) is cleared.
+        /// </summary>
         [Fact]
         public void GameWinUnlocksProgressAndTheNextDifficulty()
         {
             var game = UnlockedDifficulty2();
             var output = game.Run(StartAt(2, Turrets.Concat(new[] { "key Space", "wait 10", "key Space", "wait 15", "ui",
-                "click UIView_Game/UIPanel_GameWin/Btn_EnterNextDifficulty", "wait 1", "ui" }).ToArray()));
+                "click UIView_Game/UIPanel_GameWin/Btn_EnterNextDifficulty", "wait 1" }).Concat(ConstructionTests.Setup.Skip(3))
+                .Concat(new[] { "key Space", "wait 10", "key Space", "wait 10", "ui", "key Space", "wait 10", "ui",
+                "click UIView_Game/UIPanel_GameWin/Btn_MainMenu", "wait 1" }).ToArray()));
             var dumps = Dumps(output);
             Assert.Contains("UI_UIPanel_GameWin UIPanel_GameWin Controller_UnlockProgress=Unlock", dumps[1]);
             Assert.Contains("TextField_UnlockDifficulty \"Unlocked difficulty 3\"", dumps[1]);
             Assert.Contains("icon=ui://UIPackage_Main/Equip_Rare", dumps[1]);
             Assert.Contains("Item_SystemPluginUnlock \"Plugin_Life\"", dumps[1]);
             Assert.Contains("\"difficulty_lastPlayed\": 3", game.File("Save/Data"));
+
+            Assert.Contains("UIPanel_BossDebut c1=A07_slime", dumps[2]);
+            Assert.Contains("UI_UIPanel_GameWin UIPanel_GameWin", dumps[3]);
+            Assert.Contains("\"difficulty_lastPassed\": 3", game.File("Save/Data"));
+            var logs = Directory.GetFiles(Path.Combine(game.DataDir, "GameLogs")).Select(File.ReadAllText);
+            Assert.Contains(logs, log => log.Contains("difficulty 3") && log.Contains("] Win\n"));
         }
 
         [Fact]

@@ -152,7 +152,7 @@ namespace Game.Tests
         [Fact]
         public void BuyGroundPaysForThreePieces()
         {
-            var output = Run("click " + View + "Btn_BuyGround", "click " + View + "UIPanel_Items/List/0", "rclick", "ui");
+            var output = Run("click " + View + "Btn_BuyGround", "ui");
             Assert.Contains("GLabel Label_Currency \"7\"", output);
             Assert.Contains("Label_Name \"Ground_1x1\"", output);
             Assert.Equal(3, output.Split("Controller_CardType=TileGroup").Length - 2);
@@ -167,6 +167,7 @@ namespace Game.Tests
             var dumps = output.Split("GRoot GRoot");
             Assert.Contains("GTextField Label_Attack \"Attack 15\"", dumps[1]);
             Assert.Contains("[0] UI_EquipmentSlot EquipmentSlot icon=ui://UIPackage_Main/Equip_Power", dumps[1]);
+            Assert.DoesNotContain("Button_BackpackItem", dumps[1]);
             Assert.Contains("GTextField Label_Attack \"Attack 10\"", dumps[2]);
             Assert.Contains("GTextField Label_Attack \"Attack 15\"", dumps[3]);
         }

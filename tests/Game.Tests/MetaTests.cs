@@ -33,6 +33,7 @@ namespace Game.Tests
             var log = File.ReadAllText(Directory.GetFiles(Path.Combine(game.DataDir, "GameLogs")).Single());
             Assert.Contains("Game start, difficulty 0", log);
             Assert.Contains("Level 1 battle start", log);
+            Assert.Contains("Level 1 battle end", log);
             Assert.EndsWith("Game end\n", log);
 
             game.Run(new[] { "click UIView_MainMenu/Btn_ContinueGame/Btn_ConcreteItem", "wait 1", "key Space", "wait 10" }.Concat(ToMainMenu).ToArray());

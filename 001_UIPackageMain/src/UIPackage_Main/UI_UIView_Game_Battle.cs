@@ -130,7 +130,7 @@ namespace UIPackage_Main
         public void OnEnter()
         {
             this.visible = true;
-            // If MonsterType is neither Single nor Multipule, monsterSetting is not reassigned and
+            // If MonsterType is neither Single nor Normal, monsterSetting is not reassigned and
             // keeps whatever an earlier OnEnter stored, because OnExit never clears it.
             if (Main.Game.Data.LevelSetting.MonsterType == LevelSetting.MonsterTyps.Single)
             {
