@@ -1,4 +1,4 @@
-namespace UIPackage_Main {
+namespace UIPackage_Main;
 
 using UnityEngine;
 using FairyGUI;
@@ -132,5 +132,4 @@ public class UI_UIPanel_Building_Upgrade : GComponent
 
         return true;
     }
-}
 }

@@ -1,4 +1,4 @@
-namespace UIPackage_Main {
+namespace UIPackage_Main;
 
 using UnityEngine;
 using FairyGUI;
@@ -117,5 +117,4 @@ public class UI_UIPanel_ConfirmPopup : GLabel
     public void Update(string panelTitle) {
         title = panelTitle;
     }
-}
 }

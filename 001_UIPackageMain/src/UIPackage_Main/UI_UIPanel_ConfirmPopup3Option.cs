@@ -1,4 +1,4 @@
-namespace UIPackage_Main {
+namespace UIPackage_Main;
 
 using UnityEngine;
 using FairyGUI;
@@ -123,5 +123,4 @@ public class UI_UIPanel_ConfirmPopup3Option : GLabel
         GRoot.inst.AddChild(this);
     }
 
-}
 }

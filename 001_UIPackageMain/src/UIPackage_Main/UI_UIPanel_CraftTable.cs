@@ -1,4 +1,4 @@
-namespace UIPackage_Main {
+namespace UIPackage_Main;
 
 
 using UnityEngine;
@@ -58,5 +58,4 @@ public class UI_UIPanel_CraftTable : GComponent
         // Setting numItems re-renders all rows through Renderer_CraftRecipe.
         m_list.numItems = SettingCenter.GetSettings<BuildingCraftSetting>().Count;
     }
-}
 }

@@ -1,4 +1,4 @@
-namespace UIPackage_Main {
+namespace UIPackage_Main;
 
 using System;
 using UnityEngine;
@@ -515,5 +515,4 @@ public class UI_UIPanel_DrawCard : GComponent
     }
 
 
-}
 }

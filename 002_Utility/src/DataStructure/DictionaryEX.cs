@@ -15,11 +15,6 @@ namespace Utility
             return dict.TryGetValue(key, out var value) ? value : default;
         }
 
-        public static TValue TryGetValue<TKey, TValue>(this Dictionary<TKey, TValue> dict, TKey key)
-        {
-            return dict.TryGetValue(key, out var value) ? value : default;
-        }
-
         /// <summary>
         /// The value under the key; when there is none, one is made, added and returned.
         /// </summary>
