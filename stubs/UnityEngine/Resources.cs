@@ -20,14 +20,13 @@ namespace UnityEngine
         static readonly string[] s_TextExtensions = { ".txt", ".json", ".xml", ".bytes", ".csv", ".yaml", ".html", ".htm", ".fnt" };
         static readonly Type[] s_ArtTypes = { typeof(Texture), typeof(AudioClip), typeof(Mesh), typeof(Material), typeof(AnimationClip), typeof(TextAsset) };
 
-        static string s_Root;
         static Dictionary<string, List<string>> s_Index;
         static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static readonly Dictionary<string, Object> s_Placeholders = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 
         // The folder the asset paths are relative to.
-        public static string Root => s_Root ??= Path.Combine(AppContext.BaseDirectory, "Resources");
+        public static readonly string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path) => Load(path, typeof(Object));
