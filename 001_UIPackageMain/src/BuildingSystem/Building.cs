@@ -804,8 +804,11 @@ namespace BuildingSystem
             Audio_PlayOnHurt();
             // Stopping first restarts the hurt timeline from the beginning when hits come in quick
             // succession.
-            _PlayableDirector_Hurt.Stop();
-            _PlayableDirector_Hurt.Play();
+            if (_PlayableDirector_Hurt)
+            {
+                _PlayableDirector_Hurt.Stop();
+                _PlayableDirector_Hurt.Play();
+            }
         }
         public void OnDie()
         {
