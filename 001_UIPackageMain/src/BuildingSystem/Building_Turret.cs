@@ -1009,11 +1009,12 @@ namespace BuildingSystem
                 {
                     foreach (var _target in targetsInRange) 
                     {
-                        targets.Add(_target.UPRef);
+                        if (!targets.Contains(_target.UPRef))
+                            targets.Add(_target.UPRef);
                     }
                 }
                 else
-                    targets.AddRange(targetsInRange.OrderBy(monster => GetTargetingValue(monster, targetingType, secTargetingType)).Select(monster => monster.UPRef).Take(numberOfTargetsToAdd));
+                    targets.AddRange(targetsInRange.Where(monster => !targets.Contains(monster.UPRef)).OrderBy(monster => GetTargetingValue(monster, targetingType, secTargetingType)).Select(monster => monster.UPRef).Take(numberOfTargetsToAdd));
             }
         }
 
@@ -1080,8 +1081,9 @@ namespace BuildingSystem
 
                 foreach (var upRefBeacon in _beaconsInRange)
                 {
-                    if (upRefBeacon.IsValid &&
-                        upRefBeacon.Component is Building_Turret beaconBuilding)
+                    if (!forceShow && upRefBeacon.IsValid &&
+                        upRefBeacon.Component is Building_Turret beaconBuilding &&
+                        beaconBuilding != this)
                     {
                         beaconBuilding.DrawRange(true);
                     }
