@@ -219,6 +219,18 @@ namespace UnityEngine.Playables
 
         public static int GetInputCount<U>(this U playable) where U : struct, IPlayable => Node(playable)?.inputs.Count ?? 0;
 
+        public static Playable GetInput<U>(this U playable, int inputPort) where U : struct, IPlayable
+        {
+            var node = Node(playable);
+            return node != null && inputPort >= 0 && inputPort < node.inputs.Count ? new Playable(new PlayableHandle(node.inputs[inputPort])) : Playable.Null;
+        }
+
+        public static void Destroy<U>(this U playable) where U : struct, IPlayable
+        {
+            var node = Node(playable);
+            if (node != null) node.destroyed = true;
+        }
+
         public static void SetInputWeight<U>(this U playable, int inputIndex, float weight) where U : struct, IPlayable
         {
             var node = Node(playable);

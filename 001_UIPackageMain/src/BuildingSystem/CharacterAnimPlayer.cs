@@ -105,7 +105,7 @@ namespace BuildingSystem
             {
                 return;
             }
-            // This playable is used only in the blend branch; the direct branch creates its own.
+            // This playable is used by both the blend branch and the direct branch.
             var p = CreateClipPlayable(clip);
 
             // With no valid current clip there is nothing to blend from, so the clip is played at
@@ -119,8 +119,7 @@ namespace BuildingSystem
                     InTransition = false;
                 }
 
-                var cp = CreateClipPlayable(clip);
-                SetCurr(cp);
+                SetCurr(p);
             }
             else
             {
@@ -160,7 +159,12 @@ namespace BuildingSystem
         private void SetCurr(Playable p)
         {
             // 断开过渡播放器链接, 链接input 1到当前p
+            var old = mixer.GetInput(1);
             mixer.DisconnectInput(1);
+            if (old.IsValid())
+            {
+                old.Destroy();
+            }
             mixer.ConnectInput(1, p, 0);
             // Moves all weight to input 1, leaving the transition input silent.
             mixer.SwitchWeight(1);
@@ -171,12 +175,12 @@ namespace BuildingSystem
         #endregion
 
         /// <summary>
-        /// The finalizer also destroys the graph, so after Dispose the graph is destroyed a second
-        /// time.
+        /// Destroys the graph and suppresses the finalizer, so the graph is destroyed only once.
         /// </summary>
         public void Dispose()
         {
             graph.Destroy();
+            GC.SuppressFinalize(this);
         }
     }
 }
