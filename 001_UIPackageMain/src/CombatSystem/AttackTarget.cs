@@ -42,7 +42,7 @@ namespace CombatSystem {
         public AttackTarget Update() {
             switch (targetType) {
                 case TargetTypes.Position: return new AttackTarget(position);
-                case TargetTypes.Target: return new AttackTarget(target);
+                case TargetTypes.Target: return target.Component != null ? new AttackTarget(target) : this;
                 default: return default;
             }
         }
