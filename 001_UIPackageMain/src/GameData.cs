@@ -199,8 +199,9 @@ public class GameData : IFieldSource
             if (bossLevelCounter >= 0)
                 delay = Mathf.Min(delay, bossLevelCounter);
         }
-        // The delay is the queue index; 0 makes this the next level entered.
-        LevelQueue.Insert(delay, levelSetting);
+        // The delay is the queue index, kept within the queue length; 0 makes this the next level
+        // entered.
+        LevelQueue.Insert(Mathf.Min(delay, LevelQueue.Count), levelSetting);
     }
 
     public int GetNextBossLevelCounter()

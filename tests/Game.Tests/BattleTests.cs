@@ -103,6 +103,12 @@ namespace Game.Tests
             Assert.Contains("CurrentItem_LevelType icon=ui://UIPackage_Main/Level_Level_Elite", output);
             Assert.Contains("UIPanel_LevelArrivalNotification Controller_Type=Elite", output);
             Assert.Contains("TextField_Level \"Level 2\"", output);
+
+            // In the test level the queue is empty, so the elite level becomes the next one.
+            output = new GameProcess().Run(Setup("key Space", "wait 10", "key Space", "wait 10", "key Space", "wait 10",
+                "click UIView_Game/UIPanel_TryEnterTestLevel/Button_1", "wait 1",
+                "click UIView_Game_Construction/UIPanel_Items/List/3", "point -2 -1", "lclick", "key Space", "wait 10", "ui"));
+            Assert.Contains("[0] UI_Item_LevelType Item_LevelType icon=ui://UIPackage_Main/Level_Level_Elite", output);
         }
 
         static string[] StartAt(int difficulty, params string[] commands) =>
