@@ -17,9 +17,9 @@ namespace MonsterSystem
 	public class Monster : MonoBehaviour, IPoolCallbackFull, IDataFieldContextOwner
 	{
 		/// <summary>
-		/// Returns a default reference when the setting is null. Inside the pool callback the path
-		/// is set up before the master, so Position_UseMaster still reflects the pooled object's
-		/// previous master when Path is written.
+		/// Returns a default reference when the setting is null. Inside the pool callback the old
+		/// master is cleared before the path is set up, so a previous master cannot block the
+		/// writes to Path.
 		/// </summary>
 		public static UPRef<Monster> Spawn(Game_Battle battle, MonsterSetting setting, Vector2Int coord, SpawnParam spawnParam = default)
 		{
@@ -34,6 +34,7 @@ namespace MonsterSystem
 				//设置寻路相关信息
 				var monster = item.GetComponent<Monster>();
 				{
+					monster.Master = default;
 					monster.Terrain = battle.Terrain;
 					monster.Path = battle.Terrain.GetPath(monster.PathfinderType, coord);
 					monster.PathPos = monster.Path?.NewPosition() ?? default;
@@ -522,8 +523,8 @@ namespace MonsterSystem
 
 		}
 		/// <summary>
-		/// Every branch returns false, so this always reports false whatever the neighbouring tiles
-		/// are.
+		/// Returns true when the coordinate is on the path and a neighbouring platform tile is not
+		/// on the path.
 		/// </summary>
 		public bool IsCoordPathFork(Vector2Int coord)
 		{
@@ -532,19 +533,19 @@ namespace MonsterSystem
 			{
 				if (IsPlatformButNotInPath(coord + Vector2Int.up))
 				{
-					return false;
+					return true;
 				}
 				if (IsPlatformButNotInPath(coord + Vector2Int.down))
 				{
-					return false;
+					return true;
 				}
 				if (IsPlatformButNotInPath(coord + Vector2Int.left))
 				{
-					return false;
+					return true;
 				}
 				if (IsPlatformButNotInPath(coord + Vector2Int.right))
 				{
-					return false;
+					return true;
 				}
 				return false;
 			}
@@ -909,7 +910,7 @@ namespace MonsterSystem
 					case "Monster_BattleTime": return monster.Time;
 					case "Monster_MovedDistance": return monster.PathPos.DistanceFromStart;
 					case "Monster_RemainingDistance": return monster.PathPos.DistanceRemain;
-					case "Monster_Master_Exist": return monster.Master != null;
+					case "Monster_Master_Exist": return monster.Master.Component != null;
 					// Without a master these read 0.
 					case "Monster_Master_HP": return monster.Master.Component?.HP ?? 0;
 					case "Monster_Master_Acid": return monster.Master.Component?.AcidBurn ?? 0;
