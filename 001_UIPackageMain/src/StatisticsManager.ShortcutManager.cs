@@ -361,7 +361,7 @@ public struct CMD_RemoveEquipment
                 closeBtnVisible = false,
                 button2Visible = false,
 
-                minSelectCount = 2,
+                minSelectCount = 1,
                 maxSelectCount = _maxSelectCount
             };
             UIManager.Inst.UI_Panel_ChooseTurret.Show(chooseItemParam);
@@ -485,14 +485,17 @@ public class ShortcutManager : SingletonBehaviour<ShortcutManager>
                     {
                         var key = item.Key;
                         var value = item.Value;
-                        // With no key code set, the one-shot mode treats the main key as pressed
-                        // and fires on the frame a matching modifier goes down, so a modifier-only
-                        // shortcut works here. GetKeyDown on the modifiers means they must be
-                        // pressed in the same frame as the main key, not held beforehand.
-                        bool unityState1 = value._KeyCode == KeyCode.None || Input.GetKeyDown(value._KeyCode);
-                        bool unityState2 = Input.GetKeyDown(KeyCode.LeftControl) || Input.GetKeyDown(KeyCode.RightControl);
-                        bool unityState3 = Input.GetKeyDown(KeyCode.LeftShift) || Input.GetKeyDown(KeyCode.RightShift);
-                        bool unityState4 = Input.GetKeyDown(KeyCode.LeftAlt) || Input.GetKeyDown(KeyCode.RightAlt);
+                        // With no key code set, the one-shot mode fires on the frame a configured
+                        // modifier goes down, so a modifier-only shortcut works here. Modifiers are
+                        // read as held, so they may be pressed before the main key.
+                        bool unityState1 = value._KeyCode != KeyCode.None
+                            ? Input.GetKeyDown(value._KeyCode)
+                            : (value._Ctrl && (Input.GetKeyDown(KeyCode.LeftControl) || Input.GetKeyDown(KeyCode.RightControl)))
+                              || (value._Shift && (Input.GetKeyDown(KeyCode.LeftShift) || Input.GetKeyDown(KeyCode.RightShift)))
+                              || (value._Alt && (Input.GetKeyDown(KeyCode.LeftAlt) || Input.GetKeyDown(KeyCode.RightAlt)));
+                        bool unityState2 = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl);
+                        bool unityState3 = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
+                        bool unityState4 = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
                         // Each modifier flag must equal the live state exactly, so Ctrl+S does not
                         // fire while Shift is also down, and a plain S does not fire while Ctrl is
                         // down.

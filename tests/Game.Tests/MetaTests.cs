@@ -86,7 +86,7 @@ namespace Game.Tests
             Assert.Contains("Panel_ChooseTurret \"选择要复制的装备\"", dumps[1]);
             Assert.DoesNotContain("icon=ui://UIPackage_Main/20", dumps[2]);
             Assert.Contains("[4] UI_Button_BackpackItem Button_BackpackItem icon=ui://UIPackage_Main/Equip_Power", dumps[2]);
-            Assert.Contains("GButton Button_1 \"确定\" enabled=false", dumps[3]);
+            Assert.Matches("GButton Button_1 \"确定\"(?![^\\n]*enabled=false)", dumps[3]);
             Assert.Matches("\\[0\\] UI_Button_BackpackItem Button_BackpackItem icon=ui://UIPackage_Main/Equip_Scrap\\s+.*\\s+.*\\s+\\[1\\] UI_Button_BackpackItem Button_BackpackItem icon=ui://UIPackage_Main/Equip_Ban", dumps[4]);
             Assert.Contains("\"CannotDrawnCardCategory\": \"C\"", game.File("Save/GameData"));
         }
