@@ -914,11 +914,11 @@ public static class StatisticsManager
 			return false;
 		bool isComplete = true;
 		// A difficulty without an entry counts as completed. The conditions are taken from the
-		// running game's difficulty, not from the argument.
+		// difficulty given as the argument.
 		if(Get_StatisticsPerDifficulty(difficultySetting.DifficultyLevel, out Statistics.Statistics_PerDifficulty statisticsPerDifficulty))
 		{
 			//判断当前难度是否已经通关（类似"和平"难度，只需要解锁画卡就算通关了）
-			var unlockCondition = Main.Game.PerDifficultySetting.DifficultySetting.UnlockCondition;
+			var unlockCondition = difficultySetting.UnlockCondition;
 			if(unlockCondition.HasFlag(DifficultySetting.UnlockConditionEnum.PassUnlockLevel))
 			{
 				isComplete &= statisticsPerDifficulty.passUnlockLevel;
