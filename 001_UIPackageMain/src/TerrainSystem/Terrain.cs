@@ -240,6 +240,7 @@ namespace TerrainSystem
         {
             if (tiles.ContainsKey(localCoord))
             {
+                RemoveBuilding(localCoord);
                 tiles[localCoord].Despawn();
                 tiles.Remove(localCoord);
             }
@@ -248,6 +249,7 @@ namespace TerrainSystem
         {
             if (CanAddTile(localCoord))
             {
+                tiles.Remove(localCoord);
                 AddTile(localCoord, tileRef);
                 return true;
             }
