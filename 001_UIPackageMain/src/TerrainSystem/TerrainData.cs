@@ -903,6 +903,8 @@ namespace TerrainSystem
                         }
                     }
                 }
+                if (fullyVisible)
+                    return true;
             }
             return false;
         }
