@@ -473,7 +473,7 @@ namespace TerrainSystem
                     // This is the cost of the segment that leaves the current node. Each node's
                     // d_fromLast holds the cost from the node before it, so it is read from the
                     // next node.
-                    float lastNodeDuration = path.nodes[nodeIndex + 1].d_fromLast;
+                    float lastNodeDuration = path.nodes.TryGet(nodeIndex + 1, ListEX.ClampOption.Default).d_fromLast;
 
                     // 正向增減
                     while (d_fromLastCoord > lastNodeDuration)
