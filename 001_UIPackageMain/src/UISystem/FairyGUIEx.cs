@@ -121,7 +121,12 @@ namespace UISystem
 	}
 	public static string NumberToChinese(this float x)
 	{
-		return x.ToString(System.Globalization.CultureInfo.InvariantCulture).NumberToChinese();
+		string s = x.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		int dot = s.IndexOf('.');
+		if (dot < 0) return s.NumberToChinese();
+		string rv = s.Substring(0, dot).NumberToChinese() + "点";
+		foreach (char c in s.Substring(dot + 1)) rv += ((int)(c - '0')).NumberToChinese();
+		return rv;
 	}
 
 	/// <summary>
