@@ -881,8 +881,8 @@ namespace UISystem
         
         /// <summary>
         /// Fires the event at once and also queues a UIEvent that occupies the queue for the
-        /// dialogue sustain time. With a delay of 0, ProcessEvent invokes the event a second time
-        /// when its turn comes. The sustainTime argument is not read; the setting's dialogue
+        /// dialogue sustain time. The queued event is marked as begun, so ProcessEvent does not
+        /// invoke it a second time. The sustainTime argument is not read; the setting's dialogue
         /// sustain time is used instead.
         /// </summary>
         public int InvokeInstantEvent(Enum fieldEventEnum, float sustainTime)
@@ -896,7 +896,8 @@ namespace UISystem
                 sustainTime = Main.GameSetting.UI_DialogueSustainTime,
                 
                 lifeTime = 0,
-                isValid = true
+                isValid = true,
+                hasBegin = true
             };
             eventQueue.Enqueue(uiEvent);
 
@@ -950,10 +951,10 @@ namespace UISystem
            
            if (uiEvent != null && uiEvent.isValid)
            {
-              // Lifetime grows by the unscaled fixed step on every Update call, not by the real
-              // frame time, so how long an event lasts in seconds depends on the frame rate.
+              // Lifetime grows by the unscaled frame time on every Update call, so how long an
+              // event lasts in seconds does not depend on the frame rate.
               // Unscaled time keeps the timing independent of the game speed buttons.
-              uiEvent.lifeTime += Time.fixedUnscaledDeltaTime;
+              uiEvent.lifeTime += Time.unscaledDeltaTime;
 
               // The event fires once, on the first frame its lifetime passes delayTime, and
               // hasBegin guards against firing it again on later frames.
@@ -966,7 +967,7 @@ namespace UISystem
               
               // After delayTime plus sustainTime has passed, the event is marked invalid, and the
               // next Update call moves on to the next queued event. For example, with delay 0 and
-              // sustain 3, the next event starts about 3 units of accumulated step time later.
+              // sustain 3, the next event starts about 3 seconds later.
               if (uiEvent.isFinish)
               {
                  uiEvent.isValid = false; // 事件完成
