@@ -18,8 +18,8 @@ namespace UnityEngine.Playables
         {
             get { return curr; }
             // Port 0 is cleared before connecting so the slot can be reassigned. The new source is
-            // attached by its output 0.
-            set { mixer.DisconnectInput(0); mixer.ConnectInput(0, value, 0); curr = value; }
+            // attached by its output 0 when it is valid.
+            set { mixer.DisconnectInput(0); if (value.IsValid()) mixer.ConnectInput(0, value, 0); curr = value; }
         }
         /// <summary>
         /// 下一个Playable。
@@ -27,7 +27,7 @@ namespace UnityEngine.Playables
         public Playable Next
         {
             get { return next; }
-            set { mixer.DisconnectInput(1); mixer.ConnectInput(1, value, 0); next = value; }
+            set { mixer.DisconnectInput(1); if (value.IsValid()) mixer.ConnectInput(1, value, 0); next = value; }
         }
 
         private Playable curr;
