@@ -43,6 +43,8 @@ namespace Utility.BehaviourTree
                         break;
                     case Status.Running:
                         return Status.Running;
+                    case Status.Error:
+                        return Status.Error;
                 }
             }
 
@@ -94,6 +96,8 @@ namespace Utility.BehaviourTree
                         return Status.Failure;
                     case Status.Running:
                         return Status.Running;
+                    case Status.Error:
+                        return Status.Error;
                 }
             }
 
