@@ -23,6 +23,8 @@ namespace Utility.BehaviourTree
                         break;
                     case Status.Running:
                         return Status.Running;
+                    case Status.Error:
+                        return Status.Error;
                 }
             }
 
