@@ -25,6 +25,8 @@ namespace Utility.BehaviourTree
                         return Status.Failure;
                     case Status.Running:
                         return Status.Running;
+                    case Status.Error:
+                        return Status.Error;
                 }
             }
 
