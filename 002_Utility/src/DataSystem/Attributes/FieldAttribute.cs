@@ -121,9 +121,9 @@ namespace Utility.DataSystem.Attributes
     {
         public CombineTypes combineType = CombineTypes.Override;
         /// <summary>
-        /// _initValue starts as the boxed int 0 and becomes decimal only after it is assigned.
+        /// _initValue starts as the boxed decimal 0.
         /// </summary>
-        object _min, _max, _initValue = 0;
+        object _min, _max, _initValue = 0m;
 
         public NumberAttribute() { }
         public NumberAttribute(string showName, int paramCount = 0) : base(showName, paramCount) { }
