@@ -105,7 +105,8 @@ namespace Utility.DataSystem
                     cache_fieldSources[fieldQuery.Setting] = sources;
                 }
 
-                CacheFieldValue(fieldQuery.Setting, true, value);
+                if (!fieldQuery.HasParam)
+                    CacheFieldValue(fieldQuery.Setting, true, value);
             }
             else
             {
@@ -146,7 +147,8 @@ namespace Utility.DataSystem
 
                 // Validation runs before caching, so the cache holds only validated values.
                 value = fieldQuery.Setting.ValidateValue(value);
-                CacheFieldValue(fieldQuery.Setting, false, value);
+                if (!fieldQuery.HasParam)
+                    CacheFieldValue(fieldQuery.Setting, false, value);
             }
             else
             {
