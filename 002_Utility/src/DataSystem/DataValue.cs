@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -480,9 +481,9 @@ namespace Utility.DataSystem
         }
         public static bool operator <(DataValue a, DataValue b)
         {
-            // With Null on the right, x < Null is also true, so < and > both hold against Null.
-            if (a.IsNull) return false;
-            if (b.IsNull) return true;
+            // Null is below every value: x < Null is false and Null < x is true.
+            if (b.IsNull) return false;
+            if (a.IsNull) return true;
             a.AssertTypeMatch(b);
             if (a.IsNumber)
             {
@@ -599,6 +600,15 @@ namespace Utility.DataSystem
             }
             // The string is only a transport slot and is cleared after loading.
             _serializationString = null;
+        }
+
+        [OnDeserialized]
+        private void OnJsonDeserialized(StreamingContext context)
+        {
+            if (IsEnum && objVal != null && !(objVal is Enum))
+            {
+                objVal = Enum.ToObject(dataValueType.type, objVal);
+            }
         }
         #endregion
     }
