@@ -341,6 +341,7 @@ namespace Utility.FSM
             if (!IsIn(state)) return;
 
             _path.Clear();
+            _path.Add(State);
             _FindPath(State, state, _path);
             // Appending the parent and then the state again forces one exit and one re-entry of
             // that state.
