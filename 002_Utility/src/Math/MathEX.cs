@@ -35,7 +35,7 @@ namespace Utility.Math
                     // lifts negative remainders. When min equals max, l is zero: the int and
                     // decimal overloads then throw DivideByZeroException and the float one returns
                     // NaN.
-                    return ((value % l) + l) % l + min;
+                    return (((value - min) % l) + l) % l + min;
                 case ClampType.Pingpong:
                     // Wraps over twice the span, then mirrors the upper half back. With min 0 and
                     // max 5, 7 wraps to 7 in [0, 10) and becomes 10 - 7 = 3, while 12 wraps to 2
@@ -71,7 +71,7 @@ namespace Utility.Math
                     return value > max ? max : (value < min ? min : value);
                 case ClampType.Periodic:
                     int l = max - min;
-                    return ((value % l) + l) % l + min;
+                    return (((value - min) % l) + l) % l + min;
                 case ClampType.Pingpong:
                     value = Clamp(value, min, max * 2 - min, ClampType.Periodic);
                     return value >= max ? max * 2 - value : value;
@@ -103,7 +103,7 @@ namespace Utility.Math
                     return value > max ? max : (value < min ? min : value);
                 case ClampType.Periodic:
                     decimal l = max - min;
-                    return ((value % l) + l) % l + min;
+                    return (((value - min) % l) + l) % l + min;
                 case ClampType.Pingpong:
                     value = Clamp(value, min, max * 2 - min, ClampType.Periodic);
                     return value >= max ? max * 2 - value : value;
