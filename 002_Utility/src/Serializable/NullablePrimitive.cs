@@ -40,8 +40,10 @@ namespace Utility.Serializable
 
         public override bool Equals(object obj)
         {
-            // An empty value equals only null. A set value equals only a boxed int with the same
-            // value, so comparing two NullableInt instances returns false.
+            // Another NullableInt is equal when both are empty or both hold the same value.
+            // Otherwise an empty value equals only null, and a set value equals only a boxed int
+            // with the same value.
+            if (obj is NullableInt other) return hasValue == other.hasValue && (!hasValue || value == other.value);
             if (!hasValue) return obj == null;
             if (obj == null) return false;
             return value.Equals(obj);
@@ -90,10 +92,10 @@ namespace Utility.Serializable
 
         public override bool Equals(object obj)
         {
+            if (obj is NullableFloat other) return hasValue == other.hasValue && (!hasValue || value.Equals(other.value));
             if (!hasValue) return obj == null;
             if (obj == null) return false;
-            // This compares against a boxed float only; a boxed double or another NullableFloat
-            // returns false.
+            // This compares against a boxed float only; a boxed double returns false.
             return value.Equals(obj);
         }
         public override int GetHashCode()
