@@ -20,7 +20,7 @@ namespace BuildingSystem
             // cell position.
             m_inst = prefab.transform.localToWorldMatrix;
 
-            drawer = new MashInstanceDrawer
+            drawer = new MeshInstanceDrawer
             {
                 mesh = prefab.GetComponent<MeshFilter>().sharedMesh,
                 material = prefab.GetComponent<Renderer>().sharedMaterial,
@@ -63,7 +63,7 @@ namespace BuildingSystem
 
         #region private
         private static Matrix4x4 m_inst;
-        private static MashInstanceDrawer drawer;
+        private static MeshInstanceDrawer drawer;
         #endregion
     }
 }

@@ -499,9 +499,9 @@ namespace TerrainSystem
         private static float height = 0f;
         private static string layer = "WarFog";
 
-        private static List<HashSet<Utility.Graphic.MashInstanceDrawer>> _drawerSet_List = new();
+        private static List<HashSet<Utility.Graphic.MeshInstanceDrawer>> _drawerSet_List = new();
         private static Matrix4x4 m_inst;
-        private static Utility.Graphic.MashInstanceDrawer drawer;
+        private static Utility.Graphic.MeshInstanceDrawer drawer;
         static WarFogManager()
         {
             // The static constructor runs on first use of WarFogManager, so
@@ -510,7 +510,7 @@ namespace TerrainSystem
 
             foreach (var fog in InternalResources.WarFog_List)
             {
-                var drawerSet = new HashSet<Utility.Graphic.MashInstanceDrawer>();
+                var drawerSet = new HashSet<Utility.Graphic.MeshInstanceDrawer>();
                 foreach (var transform in fog.GetComponentsInChildren<Transform>())
                 {
                     var mesh = transform.GetComponent<MeshFilter>()?.sharedMesh;
@@ -519,7 +519,7 @@ namespace TerrainSystem
                     // never become drawers.
                     if (mesh && material)
                     {
-                        var drawer = new Utility.Graphic.MashInstanceDrawer()
+                        var drawer = new Utility.Graphic.MeshInstanceDrawer()
                         {
                             mesh = mesh,
                             material = material,

@@ -28,7 +28,7 @@ namespace Utility.DataStructure
         /// <summary>
         /// The first pair, or default when the list is empty.
         /// </summary>
-        public KeyValuePair<TKey, TValue> Peak() => list.Count > 0 ? list.First.Value : default;
+        public KeyValuePair<TKey, TValue> Peek() => list.Count > 0 ? list.First.Value : default;
 
         public KeyValuePair<TKey, TValue> Pop()
         {

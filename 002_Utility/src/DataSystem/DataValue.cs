@@ -566,7 +566,7 @@ namespace Utility.DataSystem
         public static implicit operator DataValue(double doubleVal) => new DataValue(doubleVal);
         public static implicit operator DataValue(double? doubleVal) => new DataValue(doubleVal);
         #endregion
-        #region ISeriali乐
+        #region ISerializationCallbackReceiver
         void ISerializationCallbackReceiver.OnBeforeSerialize()
         {
             switch (dataValueType.category)

@@ -41,7 +41,7 @@ namespace Utility.DataSystem {
 		void IPoolCallback.OnDespawn () => this.set.Clear();
 		public bool IsEmpty => this.set.Count == 0;
 		public void Add (IFieldActionPerformer performer) => this.set.Add(performer);
-		public void Add (IEnumerable<IFieldActionPerformer> eerformers) => this.set.AddRange(eerformers);
+		public void Add (IEnumerable<IFieldActionPerformer> performers) => this.set.AddRange(performers);
 
 		public void PerformActionAndFilter (IDataFieldContext context, FieldAction fieldAction) {
 			var debugMessage = FieldCenter.GetDebugMsg(fieldAction);

@@ -8,7 +8,7 @@ namespace Utility.FSM
     /// </summary>
     public class FSM
     {
-        public static readonly string RootNmae = "Root";
+        public static readonly string RootName = "Root";
         public string Name { get; private set; }
         public State Root { get; private set; }
 
@@ -17,7 +17,7 @@ namespace Utility.FSM
         public FSM(string name)
         {
             Name = name;
-            Root = new State(RootNmae, this, null, null);
+            Root = new State(RootName, this, null, null);
             fullnameStateDict[Root.Fullname] = Root;
         }
 

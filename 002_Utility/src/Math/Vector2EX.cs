@@ -8,7 +8,7 @@ namespace Utility.Math
         /// Compares squared lengths, avoiding a square root; the default threshold 0.01 means a
         /// length of at most 0.01.
         /// </summary>
-        public static bool IsAlmostZero(this Vector2 vec, float trashhold = 0.01f) => vec.sqrMagnitude <= trashhold * trashhold;
+        public static bool IsAlmostZero(this Vector2 vec, float threshold = 0.01f) => vec.sqrMagnitude <= threshold * threshold;
 
         /// <summary>
         /// 返回相对于from向量的夹角。

@@ -4,7 +4,7 @@ namespace Utility.Math
 {
     public static class Vector3EX
     {
-        public static bool IsAlmostZero(this Vector3 vec, float trashhold = 0.01f) => vec.sqrMagnitude <= trashhold * trashhold;
+        public static bool IsAlmostZero(this Vector3 vec, float threshold = 0.01f) => vec.sqrMagnitude <= threshold * threshold;
 
         public static Vector2 XY(this Vector3 vec3) => new Vector2(vec3.x, vec3.y);
         public static Vector2 XZ(this Vector3 vec3) => new Vector2(vec3.x, vec3.z);

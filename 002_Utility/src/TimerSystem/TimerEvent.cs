@@ -37,7 +37,7 @@ namespace Utility.TimerSystem
 		/// <summary>
 		/// 是否可触发
 		/// </summary>
-		public bool CanInoke()
+		public bool CanInvoke()
         {
             // Due once the timer reaches the trigger time; equal counts as due.
             return Timer.Time >= TriggerTime;

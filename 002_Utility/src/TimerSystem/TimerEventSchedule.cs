@@ -74,7 +74,7 @@ namespace Utility.TimerSystem
 
 			// Keeps firing while the earliest event is due, so one update can fire several events,
 			// and a periodic event that fell behind fires once per missed interval.
-			while (timeline.Count > 0 && timeline.Peak().Value.CanInoke())
+			while (timeline.Count > 0 && timeline.Peek().Value.CanInvoke())
 			{
 				// Popping first keeps the event off the timeline while it runs. A live event is
 				// then re-added under its updated TriggerTime.

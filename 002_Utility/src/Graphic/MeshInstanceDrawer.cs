@@ -9,7 +9,7 @@ namespace Utility.Graphic
     /// Collects matrices into reused arrays of at most 1023 each and draws every filled array with
     /// one DrawMeshInstanced call.
     /// </summary>
-    public class MashInstanceDrawer
+    public class MeshInstanceDrawer
     {
         /// <summary>
         /// 1023 is the most instances that Graphics.DrawMeshInstanced draws in a single call.
@@ -37,7 +37,7 @@ namespace Utility.Graphic
         Matrix4x4[] array;
         List<Matrix4x4[]> matricesList = new List<Matrix4x4[]>();
 
-        public MashInstanceDrawer()
+        public MeshInstanceDrawer()
         {
             Clear();
         }
