@@ -545,9 +545,9 @@ public static class FSM_Main
                             // if the UI allows it. Otherwise the state exits.
                             if(agent.Game.Construction.Build_TryPlace())
                             {
-                                if(agent.UI.UIView_Game_Construction.UIItems.CanContinueSelect(out var s_bs))
+                                if(agent.UI.UIView_Game_Construction.UIItems.CanContinueSelect(out var buildableSetting))
                                 {
-                                    agent.Game.Construction.Build_Start(s_bs);
+                                    agent.Game.Construction.Build_Start(buildableSetting);
                                 }
                                 //自动退出或continue当前建造模式
                                 else

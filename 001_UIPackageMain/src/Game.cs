@@ -453,24 +453,24 @@ public class Game : IDataFieldContextOwner
                 case "Game_DuplicateSelectedEquip":
                     {
                         DataValue pValue = ps[0];
-                        string gSettingName = pValue.AsString();
-                        UIManager.Inst.ShowChooseEquipment_Duplicate(gSettingName, ps[1].AsInt());
+                        string titleKey = pValue.AsString();
+                        UIManager.Inst.ShowChooseEquipment_Duplicate(titleKey, ps[1].AsInt());
                     }
                     break;
 
                 case "Game_RemoveSelectedEquip":
                     {
                         DataValue pValue = ps[0];
-                        string gSettingName = pValue.AsString();
-                        UIManager.Inst.ShowChooseEquipment_Remove(gSettingName, ps[1].AsInt());
+                        string titleKey = pValue.AsString();
+                        UIManager.Inst.ShowChooseEquipment_Remove(titleKey, ps[1].AsInt());
                     }
                     break;
 
                 case "Game_ChooseCannotDrawnCard":
                     {
                         DataValue pValue = ps[0];
-                        string caSettingName = pValue.AsString();
-                        UIManager.Inst.ShowUI_Panel_ChooseTurret(caSettingName);
+                        string panelTitleKey = pValue.AsString();
+                        UIManager.Inst.ShowUI_Panel_ChooseTurret(panelTitleKey);
                     }
                     break;
 
@@ -1084,19 +1084,19 @@ public class Game : IDataFieldContextOwner
 
     public bool PurchaseGround_Try()
     {
-        int pRsource = PurchaseGround_GetCost();
+        int cost = PurchaseGround_GetCost();
         // Each purchase costs the value given by the context and adds three copies of a single
         // random 1x1 ground tile group. PurchasedGroundCount is raised as well, and the cost
         // formula can read it through the context.
-        if (Data.Currency >= pRsource)
+        if (Data.Currency >= cost)
         {
-            Data.Currency -= pRsource;
+            Data.Currency -= cost;
             Data.PurchasedGroundCount++;
             TileGroupSetting tgSetting = Rnd.GetElement(PerDifficultySetting.TilegroupSettings_ByCategory[TileGroupSetting.Categorys.Ground_1x1]);
             Inventory.Add(tgSetting);
             Inventory.Add(tgSetting);
             Inventory.Add(tgSetting);
-            Main.GameLog.RecordPurchaseGround(pRsource);
+            Main.GameLog.RecordPurchaseGround(cost);
             return true;
         }
         return false;

@@ -478,8 +478,7 @@ public class ShortcutManager : SingletonBehaviour<ShortcutManager>
         if (!enableShortcut) return;
         foreach (var item in StatisticsManager.action_KeyConfig_Dict)
         {
-            int mode = item.Value._PressMode;
-            switch (mode)
+            switch (item.Value._PressMode)
             {
                 case 0: // 触发一次
                     {
@@ -488,35 +487,35 @@ public class ShortcutManager : SingletonBehaviour<ShortcutManager>
                         // With no key code set, the one-shot mode fires on the frame a configured
                         // modifier goes down, so a modifier-only shortcut works here. Modifiers are
                         // read as held, so they may be pressed before the main key.
-                        bool unityState1 = value._KeyCode != KeyCode.None
+                        bool keyDown = value._KeyCode != KeyCode.None
                             ? Input.GetKeyDown(value._KeyCode)
                             : (value._Ctrl && (Input.GetKeyDown(KeyCode.LeftControl) || Input.GetKeyDown(KeyCode.RightControl)))
                               || (value._Shift && (Input.GetKeyDown(KeyCode.LeftShift) || Input.GetKeyDown(KeyCode.RightShift)))
                               || (value._Alt && (Input.GetKeyDown(KeyCode.LeftAlt) || Input.GetKeyDown(KeyCode.RightAlt)));
-                        bool unityState2 = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl);
-                        bool unityState3 = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
-                        bool unityState4 = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
+                        bool ctrlHeld = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl);
+                        bool shiftHeld = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
+                        bool altHeld = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
                         // Each modifier flag must equal the live state exactly, so Ctrl+S does not
                         // fire while Shift is also down, and a plain S does not fire while Ctrl is
                         // down.
-                        if (unityState1 && value._Ctrl == unityState2 && value._Shift == unityState3 && value._Alt == unityState4)
+                        if (keyDown && value._Ctrl == ctrlHeld && value._Shift == shiftHeld && value._Alt == altHeld)
                         {
                             Main.Game.Context.PerformAction(key, null);
                         }
                     }
                     break;
-                case 1: // 持续触发
+                case KeyConfig.PressMode.Hold: // 持续触发
                     {
                         var key = item.Key;
                         var value = item.Value;
                         // Continuous mode uses GetKey, so the action runs every frame while the
                         // keys are held. Unlike one-shot mode, a None key code is passed straight
                         // to Input here rather than treated as pressed.
-                        bool unityState1 = Input.GetKey(value._KeyCode);
-                        bool unityState2 = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl);
-                        bool unityState3 = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
-                        bool unityState4 = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
-                        if (unityState1 && value._Ctrl == unityState2 && value._Shift == unityState3 && value._Alt == unityState4)
+                        bool keyHeld = Input.GetKey(value._KeyCode);
+                        bool ctrlHeld = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl);
+                        bool shiftHeld = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
+                        bool altHeld = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
+                        if (keyHeld && value._Ctrl == ctrlHeld && value._Shift == shiftHeld && value._Alt == altHeld)
                         {
                             Main.Game.Context.PerformAction(key, null);
                         }
