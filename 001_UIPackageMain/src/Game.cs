@@ -567,8 +567,8 @@ public class Game : IDataFieldContextOwner
                             if (subStrs.Length > 0)
                             {
                                 int count = 1;
-                                string bName = subStrs.TryGet(0) as string;
-                                string count_str = subStrs.TryGet(1) as string;
+                                string bName = subStrs.TryGet(0);
+                                string count_str = subStrs.TryGet(1);
                                 if (subStrs.Length == 2)
                                 {
                                     // Convert.ToInt32 throws on a count that is not numeric.

@@ -804,12 +804,12 @@ public class Game_Construction
     {
         if (context is TileGroupSetting tileGroupSetting)
         {
-            UPRef<TileGroup> tileGroupRef = TileGroup.Spawn(context as TileGroupSetting);
+            UPRef<TileGroup> tileGroupRef = TileGroup.Spawn(tileGroupSetting);
             OnBuildObject = tileGroupRef.Component;
         }
         else if (context is BuildingSetting buildingSetting)
         {
-            UPRef<Building> buildingRef = Building.Spawn(context as BuildingSetting);
+            UPRef<Building> buildingRef = Building.Spawn(buildingSetting);
             OnBuildObject = buildingRef.Component;
         }
     }

@@ -19,7 +19,7 @@ public class TimedObjectsManager : SingletonBehaviour<TimedObjectsManager>
         }
         foreach (var s in despawnSet)
         {
-            var ds = (UPRef)s.objRef; ds.Despawn();
+            s.objRef.Despawn();
             timedSet.Remove(s);
         }
         despawnSet.Clear();

@@ -320,7 +320,7 @@ namespace BuildingSystem
                 return 1;
             // This returns 1 when the turret faces the way the monster moves and -1 when it faces
             // the opposite way. Either side gives 0.
-            if (((Rotation4)this.Orientation) + Rotation4.Backward == monsterDirection)
+            if (this.Orientation + Rotation4.Backward == monsterDirection)
                 return -1;
             return 0;
         }

@@ -508,7 +508,7 @@ namespace TerrainSystem
                     // Fraction of the current segment already covered. For example, a segment
                     // costing 1 with 0.25 covered gives a point one quarter of the way to the next
                     // node.
-                    percentage = (float)d_fromLastCoord / lastNodeDuration;
+                    percentage = d_fromLastCoord / lastNodeDuration;
                 }
 
                 var node = path.nodes[nodeIndex];

@@ -124,7 +124,7 @@ namespace UIPackage_Main
                 // A selected item pins its tooltip so roll-out no longer hides it; deselecting
                 // unpins it.
                 isPinned = clickedButton.selected;
-                ShowTip((GButton)context.data);
+                ShowTip(clickedButton);
             }
 
             // Selection is first-in, first-out: once more than MaxSelectCount buttons are

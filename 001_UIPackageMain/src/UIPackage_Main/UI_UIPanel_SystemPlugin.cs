@@ -141,7 +141,7 @@ namespace UIPackage_Main
 				// Selecting an item pins its tooltip; deselecting it releases the pin so hover
 				// tooltips resume.
 				isPinned = clickButton.selected;
-				ShowTip((GButton)context.data);
+				ShowTip(clickButton);
 			}
 
 			// With the default limit of 1, a second selection drops the oldest one, so selection

@@ -125,7 +125,7 @@ namespace UISystem
 		int dot = s.IndexOf('.');
 		if (dot < 0) return s.NumberToChinese();
 		string rv = s.Substring(0, dot).NumberToChinese() + "点";
-		foreach (char c in s.Substring(dot + 1)) rv += ((int)(c - '0')).NumberToChinese();
+		foreach (char c in s.Substring(dot + 1)) rv += (c - '0').NumberToChinese();
 		return rv;
 	}
 
@@ -170,8 +170,7 @@ namespace UISystem
         if (gComponent == null) return false;
         GObject curTarget = GRoot.inst.touchTarget;
         // True when the current touch target is this component or any of its children.
-        var ret = gComponent == curTarget || gComponent.IsAncestorOf(curTarget);
-        return ret;
+        return gComponent == curTarget || gComponent.IsAncestorOf(curTarget);
     }
 }
 }
