@@ -141,8 +141,8 @@ namespace StatusSystem
             }
             protected override void CollectContexts(FieldEvent e, FieldContexts contexts)
             {
-                // Flag 16 adds only this context and returns, skipping the base collection.
-                if (e.Setting.ContextFlags == 16) /// 属于本状态，就直接作为上下文加入。
+                // The Status flag adds only this context and returns, skipping the base collection.
+                if (e.Setting.ContextFlags == (int)ContextFlags.Status) /// 属于本状态，就直接作为上下文加入。
                 {
                     contexts.Add(this, true);
                     return;
@@ -154,7 +154,7 @@ namespace StatusSystem
             }
             protected override void CollectContexts(FieldAction a, FieldContexts contexts)
             {
-                if (a.Setting.ContextFlags == 16) /// 属于本状态，就直接作为上下文加入。
+                if (a.Setting.ContextFlags == (int)ContextFlags.Status) /// 属于本状态，就直接作为上下文加入。
                 {
                     contexts.Add(this, true);
                     return;

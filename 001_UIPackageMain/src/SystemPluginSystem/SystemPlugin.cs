@@ -96,9 +96,9 @@ namespace SystemPluginSystem
             }
             protected override void CollectContexts(FieldEvent e, FieldContexts contexts)
             {
-                // Flag 32 adds only this context and returns, skipping the base collection. Any
-                // other flag falls through to the base rules.
-                if (e.Setting.ContextFlags == 32) /// 属于本状态，就直接作为上下文加入。
+                // The SystemPlugin flag adds only this context and returns, skipping the base
+                // collection. Any other flag falls through to the base rules.
+                if (e.Setting.ContextFlags == (int)ContextFlags.SystemPlugin) /// 属于本状态，就直接作为上下文加入。
                 {
                     contexts.Add(this, true);
                     return;
@@ -110,7 +110,7 @@ namespace SystemPluginSystem
             }
             protected override void CollectContexts(FieldAction a, FieldContexts contexts)
             {
-                if (a.Setting.ContextFlags == 32) /// 属于本状态，就直接作为上下文加入。
+                if (a.Setting.ContextFlags == (int)ContextFlags.SystemPlugin) /// 属于本状态，就直接作为上下文加入。
                 {
                     contexts.Add(this, true);
                     return;

@@ -81,8 +81,8 @@ namespace UIPackage_Main
             ui_Item_Handful_Amplify.m_Label_Name.text = _showName;
             ui_Item_Handful_Amplify.m_Label_Desc.text = _desc;
             ui_Item_Handful_Amplify.icon = icon;
-            // Card type 4 selects the tooltip style used for crafting entries.
-            ui_Item_Handful_Amplify.m_Controller_CardType.selectedIndex = 4;
+            // Crafting entries borrow the equipment card style.
+            ui_Item_Handful_Amplify.m_Controller_CardType.selectedIndex = (int)Item.Categorys.Equipment;
             GRoot.inst.ShowTooltipsWin(ui_Item_Handful_Amplify);
 
         }

@@ -47,7 +47,7 @@ namespace UIPackage_Main
 
             foreach (DifficultySetting.UnlockSetting unlockSetting in Main.Game.PerDifficultySetting.DifficultySetting.UnlockSettings)
             {
-                GObject obj = AddItemFromPool("ui://oky0ubd1cfhb9ou");
+                GObject obj = AddItemFromPool(UI_Component_ProgressPoint.URL);
                 // progressPoint is a fraction of the bar width. For example, 0.25 on a 400-wide
                 // bar gives x = 100, and the tooltip shows it as a whole percentage.
                 obj.x = width * unlockSetting.progressPoint;

@@ -265,14 +265,14 @@ namespace UIPackage_Main
             m_GList_Item_SystemPlugin.numItems = HasMetSystemPluginHashSet.Count;
             m_GList_Item_SystemPlugin.ResizeToFit(m_GList_Item_SystemPlugin.numItems);
 
-            // Only buildings whose BuildingType casts to 0 and whose turret is a radiation or
+            // Only buildings whose BuildingType is Turret and whose turret is a radiation or
             // synthesis turret are catalogued. Buildings without a TurretSetting are excluded
             // before TurretType is read.
             var buildings = SaveCenter.Data.PlayerData.statistics_perBuilding.Select(pair =>
                 new { pair, setting = SettingCenter.GetSetting<BuildingSetting>(pair.Key) }).Where(a =>
                 a.setting != null &&
                 a.setting.TurretSetting != null &&
-                (int)a.setting.BuildingType == 0 &&
+                a.setting.BuildingType == BuildingSetting.BuildingTypes.Turret &&
                 (a.setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.BaseTurret ||
                 a.setting.TurretSetting.TurretType == Building_TurretSetting.TurretTypes.SynthesisTurret)).OrderBy(a =>
                 a.pair.Key).Select(a => a.pair.Key);

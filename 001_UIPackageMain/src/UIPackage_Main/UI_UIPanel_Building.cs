@@ -278,9 +278,7 @@ namespace UIPackage_Main
                     ui_Item_Handful_Amplify.m_Label_Name.text = languageSetting?.ShowName ?? equipment.Setting.SettingName;
                     ui_Item_Handful_Amplify.m_Label_Desc.text = languageSetting?.Description_Effect ?? equipment.Setting.SettingName + "_Description";
                     ui_Item_Handful_Amplify.icon = UIManager.URL_Prefix + UIManager.PackageName_Main + "/" + equipment.Setting.SettingName;
-                    // Page 4 of the card-type controller is the style chosen for equipment
-                    // tooltips.
-                    ui_Item_Handful_Amplify.m_Controller_CardType.selectedIndex = 4;
+                    ui_Item_Handful_Amplify.m_Controller_CardType.selectedIndex = (int)Item.Categorys.Equipment;
                     GRoot.inst.ShowTooltipsWin(ui_Item_Handful_Amplify);
                 }
             }

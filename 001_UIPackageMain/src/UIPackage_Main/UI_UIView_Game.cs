@@ -156,8 +156,8 @@ namespace UIPackage_Main
 				ShowPanel_MonsterInfo();
 			}
 
-			// Opening or closing the monster panel resets the exclamation mark to state 0.
-			ChangeMonsterInfoExclamationState(0);
+			// Opening or closing the monster panel resets the exclamation mark to Nothing.
+			ChangeMonsterInfoExclamationState((int)UI_ExclamationMarkState.State.Nothing);
 		}
 
 		public void ShowPanel_MonsterInfo()

@@ -287,7 +287,7 @@ namespace UIPackage_Main
             m_Component_GainChip.m_Image_Chip.alpha = 1;
             m_UIPanel_DropLevel.m_GlList_AnimTop.ClearSelection();
             UIManager.Inst.UIView_Game.m_UIPanel_MonsterInfo.Refresh();
-            UIManager.Inst.UIView_Game.ChangeMonsterInfoExclamationState(1);
+            UIManager.Inst.UIView_Game.ChangeMonsterInfoExclamationState((int)UI_ExclamationMarkState.State.Exclamation);
             SetLevelArrivalNotification();
         }
 

@@ -407,7 +407,7 @@ namespace Utility.DataSystem
         private static bool ValidateVariable(DataFieldSetting field)
         {
             var composition = field.Composition;
-            if ((composition == 0 || composition == FieldComposition.Base))
+            if ((composition == FieldComposition.None || composition == FieldComposition.Base))
                 if (field.ComponentType != FieldComponents.Result)
                     return false;
             return true;
@@ -419,7 +419,7 @@ namespace Utility.DataSystem
         private static string GetVariableShowName(DataFieldSetting field)
         {
             var composition = field.Composition;
-            if ((composition == 0 || composition == FieldComposition.Base))
+            if ((composition == FieldComposition.None || composition == FieldComposition.Base))
                 if (field.ComponentType == FieldComponents.Result)
                     return field.ShowName;
             return field.ShowName_Full;
