@@ -70,7 +70,7 @@ namespace UIPackage_Main
             m_GList_ItemShortcut.itemRenderer = ItemRenderer;
             m_GList_ItemShortcut.onClickItem.Add(OnLeftClickItem);
             m_GList_ItemShortcut.onRightClickItem.Add(OnRightClickItem);
-            m_GList_ItemShortcut.onKeyDown.Add(OnKeyDown_Stage);
+            m_GList_ItemShortcut.onKeyDown.Add(OnKeyDown_ItemShortcutList);
         }
 
         private void OnClickItem(EventContext context)
@@ -198,21 +198,21 @@ namespace UIPackage_Main
         /// </summary>
         private bool OnlyOneKeyDown(KeyCode onlyOne)
         {
-            bool onlyOneKeyDown = false;
+            bool otherKeyDown = false;
 
             foreach (KeyCode key in Enum.GetValues(typeof(KeyCode)))
             {
                 if (key != onlyOne && Input.GetKeyDown(key))
                 {
-                    onlyOneKeyDown = true;
+                    otherKeyDown = true;
                     break;
                 }
             }
 
-            return Input.GetKeyDown(onlyOne) && !onlyOneKeyDown;
+            return Input.GetKeyDown(onlyOne) && !otherKeyDown;
         }
 
-        private void OnKeyDown_Stage(EventContext context)
+        private void OnKeyDown_ItemShortcutList(EventContext context)
         {
             KeyCode code = context.inputEvent?.keyCode ?? default;
             InputEvent inputEvent = context.inputEvent;

@@ -200,11 +200,11 @@ namespace UIPackage_Main
 
         private void ShowTip(GButton gButton)
         {
-            if (gButton is UI_Button_BackpackItem uı_Button_BackpackItem)
+            if (gButton is UI_Button_BackpackItem uI_Button_BackpackItem)
             {
-                if(uı_Button_BackpackItem.item != null)
+                if(uI_Button_BackpackItem.item != null)
                 {
-                    Tooltip_BackpackItem.UpdateUI(uı_Button_BackpackItem.item?.Setting.SettingName);
+                    Tooltip_BackpackItem.UpdateUI(uI_Button_BackpackItem.item?.Setting.SettingName);
                     UIManager.Inst.ShowTooltipsWin(Tooltip_BackpackItem, Stage.inst.touchPosition);
                 }
             }

@@ -127,13 +127,13 @@ namespace UIPackage_Main
 
         public void SetBuilding(Building building)
         {
-            TextSetting languageSetting = null;
+            TextSetting textSetting = null;
             // When no language entry exists, the setting name and "<name>_Description" are used as
             // raw fallbacks.
-            Main.Game.LanguageSetting?.Texts_Building.TryGetValue(building.Setting.SettingName, out languageSetting);
+            Main.Game.LanguageSetting?.Texts_Building.TryGetValue(building.Setting.SettingName, out textSetting);
             m_Label_Id.text = building.Setting.SettingName;
-            m_Label_Name.text = languageSetting?.ShowName ?? building.Setting.SettingName;
-            m_Label_Desc.text = languageSetting?.Description_Effect ?? building.Setting.SettingName + "_Description";
+            m_Label_Name.text = textSetting?.ShowName ?? building.Setting.SettingName;
+            m_Label_Desc.text = textSetting?.Description_Effect ?? building.Setting.SettingName + "_Description";
 
             m_Btn_Upgrade.visible = building.CanUpgrade;
             if (m_Btn_Upgrade.visible)
@@ -233,7 +233,7 @@ namespace UIPackage_Main
                 return;
             }
 
-            var statisContext = equipment.Context;
+            var equipmentContext = equipment.Context;
             uI_EquipmentSlot.icon = UIManager.URL_Prefix + UIManager.PackageName_Main + "/" + equipment.Setting.SettingName;
             // Falls back to a generic icon when the package has no resource named after the
             // equipment.
@@ -241,14 +241,14 @@ namespace UIPackage_Main
             {
                 uI_EquipmentSlot.icon = UIManager.URL_Prefix + UIManager.PackageName_Main + "/" + UIManager.FallbackEquipmentIcon;
             }
-            if (statisContext.GetValue(F_Equipment.Equipment_IsPermanent, FieldComponents.All).AsBool(false))
+            if (equipmentContext.GetValue(F_Equipment.Equipment_IsPermanent, FieldComponents.All).AsBool(false))
             {
                 uI_EquipmentSlot.m_label_lifetime.visible = false;
             }
             else
             {
                 uI_EquipmentSlot.m_label_lifetime.visible = true;
-                uI_EquipmentSlot.m_label_lifetime.text = statisContext.GetValue(F_Equipment.Equipment_LifeTime, FieldComponents.All).ToString("N0");
+                uI_EquipmentSlot.m_label_lifetime.text = equipmentContext.GetValue(F_Equipment.Equipment_LifeTime, FieldComponents.All).ToString("N0");
             }
 
             #region Tooltip
@@ -273,10 +273,10 @@ namespace UIPackage_Main
                 var equipment = (buildingRef.Component as Building_Turret)?.GetEquipment(index);
                 if (equipment != null)
                 {
-                    TextSetting languageSetting = null;
-                    Main.Game.LanguageSetting?.Texts_Equipment.TryGetValue(equipment.Setting.SettingName, out languageSetting);
-                    ui_Item_Handful_Amplify.m_Label_Name.text = languageSetting?.ShowName ?? equipment.Setting.SettingName;
-                    ui_Item_Handful_Amplify.m_Label_Desc.text = languageSetting?.Description_Effect ?? equipment.Setting.SettingName + "_Description";
+                    TextSetting textSetting = null;
+                    Main.Game.LanguageSetting?.Texts_Equipment.TryGetValue(equipment.Setting.SettingName, out textSetting);
+                    ui_Item_Handful_Amplify.m_Label_Name.text = textSetting?.ShowName ?? equipment.Setting.SettingName;
+                    ui_Item_Handful_Amplify.m_Label_Desc.text = textSetting?.Description_Effect ?? equipment.Setting.SettingName + "_Description";
                     ui_Item_Handful_Amplify.icon = UIManager.URL_Prefix + UIManager.PackageName_Main + "/" + equipment.Setting.SettingName;
                     ui_Item_Handful_Amplify.m_Controller_CardType.selectedIndex = (int)Item.Categorys.Equipment;
                     GRoot.inst.ShowTooltipsWin(ui_Item_Handful_Amplify);

@@ -70,15 +70,15 @@ public class UI_UIPanel_DrawCard : GComponent
         // to fixed children here.
         m_list.numItems = Construction.TotalSupplyChoices;
         for (int i = 0; i < m_list.numItems; i++) {
-            if (m_list.GetChildAt(i) is UI_Item_Supply ddd) {
-                ddd.onClick.Add(OnClicked_Item);
-                ddd.onRollOver.Add(OnRollOver_Item);
-                ddd.onRollOut.Add(OnRollOut_Item);
-                ddd.m_t0.timeScale = 4f;
-                ddd.m_t1.timeScale = 2f;
+            if (m_list.GetChildAt(i) is UI_Item_Supply supplyItem) {
+                supplyItem.onClick.Add(OnClicked_Item);
+                supplyItem.onRollOver.Add(OnRollOver_Item);
+                supplyItem.onRollOut.Add(OnRollOut_Item);
+                supplyItem.m_t0.timeScale = 4f;
+                supplyItem.m_t1.timeScale = 2f;
                 // Cards start on index 1 of the side controller, i.e. face down until UpdateUI
                 // sets FrontSide.
-                ddd.m_c_side.selectedIndex = 1;
+                supplyItem.m_c_side.selectedIndex = 1;
             }
         }
 
@@ -489,9 +489,7 @@ public class UI_UIPanel_DrawCard : GComponent
                 //update description
                 var buildingSetting = SupplyList.TryGet(i);
                 if (buildingSetting != null) {
-                    var sqlItem = new Item(buildingSetting);
-
-                    item.UpdateUI(sqlItem);
+                    item.UpdateUI(new Item(buildingSetting));
                 }
 
             }

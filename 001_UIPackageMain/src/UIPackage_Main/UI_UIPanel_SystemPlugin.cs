@@ -47,7 +47,7 @@ namespace UIPackage_Main
 
 		private void OnCreate()
 		{
-			m_List.itemRenderer = ItemRenderer_Backpack;
+			m_List.itemRenderer = ItemRenderer_SystemPlugin;
 			m_List.onClickItem.Add(OnClickItem);
 			m_List.onRightClickItem.Add(OnRightClicked_Item);
 
@@ -104,7 +104,7 @@ namespace UIPackage_Main
 			m_List.numItems = Inventory.SystemPlugins.Count();
 		}
 
-		private void ItemRenderer_Backpack(int index, GObject obj)
+		private void ItemRenderer_SystemPlugin(int index, GObject obj)
 		{
 			if (obj is UI_Button_SystemPluginItem button)
 			{

@@ -102,7 +102,7 @@ namespace UIPackage_Main
             this.m_Slider_Volume_BGM.value = CurrentVolume_BGM;
             this.m_Slider_Volume_SFX.value = CurrentVolume_SFX;
             this.m_Slider_Volume_BGM.onChanged.Add(OnVolume_BGM_Changed);
-            this.m_Slider_Volume_SFX.onChanged.Add(OnVolume_VFX_Changed);
+            this.m_Slider_Volume_SFX.onChanged.Add(OnVolume_SFX_Changed);
 
             this.m_Button_BoundaryMovement.onChanged.Add(OnBoundaryMovementChanged);
             this.m_Button_BoundaryMovement.selected = CurrentBoundaryMovement;

@@ -155,7 +155,7 @@ namespace UIPackage_Main
             CurrentVolume_BGM = (float)this.m_Slider_Volume_BGM.value;
         }
 
-        private void OnVolume_VFX_Changed(EventContext context)
+        private void OnVolume_SFX_Changed(EventContext context)
         {
             CurrentVolume_SFX = (float)this.m_Slider_Volume_SFX.value;
         }
