@@ -300,11 +300,11 @@ namespace BuildingSystem
         {
             if (target == null) return 0;
 
-            var monsterToBuildingVector = (Vector2)(target.Coord - Coord);
+            var turretToMonsterVector = (Vector2)(target.Coord - Coord);
             // The vector points from the turret to the monster. Under 90 degrees the monster moves
             // away from the turret (1), over 90 it approaches (-1), and exactly 90 gives 0. Unity
             // returns 0 degrees for a zero vector, so a monster on the turret's own tile yields 1.
-            var angle = Vector2.Angle(target.MoveDirection, monsterToBuildingVector);
+            var angle = Vector2.Angle(target.MoveDirection, turretToMonsterVector);
             if (angle < 90f)
                 return 1;
             if (angle > 90f)

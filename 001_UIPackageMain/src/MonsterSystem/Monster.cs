@@ -178,7 +178,7 @@ namespace MonsterSystem
 		/// </summary>
 		public bool Position_UseMaster => Master && MasterPositionOffset != null;
 		public Vector3? MasterPositionOffset { get; set; }
-		public int GetMinionCount(System.Func<Monster, bool> predict = null)
+		public int GetMinionCount(System.Func<Monster, bool> predicate = null)
 		{
 			int count = 0;
 			foreach (UPRef<Monster> minion in MinionList)
@@ -186,7 +186,7 @@ namespace MonsterSystem
 				Monster monster = minion.Component;
 				if (monster != null && monster.Alive)
 				{
-					count += (predict?.Invoke(monster) ?? true) ? 1 : 0;
+					count += (predicate?.Invoke(monster) ?? true) ? 1 : 0;
 				}
 			}
 			return count;
@@ -309,8 +309,8 @@ namespace MonsterSystem
 			//酸化伤害结算
 			if (dmg.acidDamage > 0)
 			{
-				decimal DamageAbsorption = Context.GetValue(Fields.F_Monster.Monster_AcidAbsorption, FieldComponents.All).AsNumber();//酸化吸收率
-				decimal acid = System.Math.Ceiling(dmg.acidDamage * DamageAbsorption);//应用吸收率
+				decimal AcidAbsorption = Context.GetValue(Fields.F_Monster.Monster_AcidAbsorption, FieldComponents.All).AsNumber();//酸化吸收率
+				decimal acid = System.Math.Ceiling(dmg.acidDamage * AcidAbsorption);//应用吸收率
 				actualDamage.acidDamage = acid;
 				AcidBurn += acid;
 				if (invokeEvent)
@@ -720,10 +720,10 @@ namespace MonsterSystem
 				else
 				{
 					//沿着路径移动
-					float actual_speed = game.Battle.Time_Delta * Speed;
+					float moveDistance = game.Battle.Time_Delta * Speed;
 					Vector2 dir = MoveDirection;
 					Vector2Int lastCoordInPath1 = PathPos.CoordOfLastNode;
-					MoveAlongPath(actual_speed);//更新路径沿线位置;
+					MoveAlongPath(moveDistance);//更新路径沿线位置;
 					Vector2Int lastCoordInPath2 = PathPos.CoordOfLastNode;
 					//路过时造成特殊效果
 					if (lastCoordInPath2 != lastCoordInPath1)
@@ -1036,13 +1036,13 @@ namespace MonsterSystem
 							MonsterSetting setting = SettingCenter.GetSetting<MonsterSetting>(monsterName);
 							// A positive second parameter makes the new body share this monster's
 							// HP.
-							bool MasterAvailable = parameters[1].AsNumber() > 0;
+							bool useMasterHP = parameters[1].AsNumber() > 0;
 							if (setting != null)
 							{
 								var spawnParam = new SpawnParam()
 								{
 									masterRef = monster.UPRef,
-									useMasterHP = MasterAvailable,
+									useMasterHP = useMasterHP,
 								};
 								// The body spawns at this monster's path start.
 								game.Battle.SpawnMonster(setting, monster.Path.StartCoord, spawnParam);
@@ -1122,8 +1122,8 @@ namespace MonsterSystem
 						break;
 					case "Monster_RaiseChainDamage":
 						{
-							string monsterName = parameters[0].AsString();
-							monster.RaiseChainDamage(monsterName);
+							string statusName = parameters[0].AsString();
+							monster.RaiseChainDamage(statusName);
 						}
 						break;
 					case "Monster_KillAllMinions":

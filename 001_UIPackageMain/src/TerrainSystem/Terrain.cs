@@ -552,15 +552,15 @@ namespace TerrainSystem
                 // Only the first four fog sets are ever selected. If WarFog_List has fewer than
                 // four entries, TryGet yields null for the higher keys and those cells are not
                 // drawn.
-                var drawer = _drawerSet_List.TryGet(Mathf.Abs(coordsIGrouping.Key));
-                if (drawer is not null)
+                var drawerSet = _drawerSet_List.TryGet(Mathf.Abs(coordsIGrouping.Key));
+                if (drawerSet is not null)
                 {
-                    foreach (var draw in drawer)
+                    foreach (var meshDrawer in drawerSet)
                     {
                         // Each mesh of the chosen set is drawn once for every cell in the bucket.
                         // The per-cell matrix only translates to the cell centre at the fixed fog
                         // height.
-                        draw.Draw(coordsIGrouping, coord => Matrix4x4.Translate(CoordToPosition(coord, center)));
+                        meshDrawer.Draw(coordsIGrouping, coord => Matrix4x4.Translate(CoordToPosition(coord, center)));
                     }
                 }
             }

@@ -776,8 +776,8 @@ namespace TerrainSystem
         /// </summary>
         public IEnumerable<Building_Turret> GetTurretsInRange(Vector2Int center, int range)
         {
-            return from set in RangeTableData.GetRangeSet(Building_TurretSetting.RangeTypes.Circle, range, -1)
-                   select set + center into _coord
+            return from offset in RangeTableData.GetRangeSet(Building_TurretSetting.RangeTypes.Circle, range, -1)
+                   select offset + center into _coord
                    select (_coord, GetBuilding(_coord).Component) into a
                    where a.Component is Building_Turret
                    select a.Component as Building_Turret;
