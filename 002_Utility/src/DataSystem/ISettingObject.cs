@@ -8,9 +8,9 @@ namespace Utility.DataSystem
         string SettingName { get; }
         Type SettingType { get; }
         /// <summary>
-        /// newSetting asks for a new setting object.
+        /// forceInit re-runs Init on the setting, which is created only once.
         /// </summary>
-        Setting GetSetting(bool newSetting = false);
+        Setting GetSetting(bool forceInit = false);
     }
 
     /// <summary>
@@ -18,6 +18,6 @@ namespace Utility.DataSystem
     /// </summary>
     public interface ISettingObject<TSetting> : ISettingObject where TSetting : Setting, new()
     {
-        new TSetting GetSetting(bool newSetting = false);
+        new TSetting GetSetting(bool forceInit = false);
     }
 }

@@ -289,7 +289,7 @@ namespace Utility.FSM
         /// </summary>
         private static List<State> _path = new List<State>();
         private static List<State> _enterList = new List<State>();
-        private bool _IsInValid(State state)
+        private bool _IsInvalid(State state)
         {
             return state != null && !FSM.Contains(state);
         }
@@ -297,7 +297,7 @@ namespace Utility.FSM
         {
             // Transition requests made from inside enter or exit callbacks are ignored.
             if (inTransition) return;
-            if (_IsInValid(targetState))
+            if (_IsInvalid(targetState))
                 throw new Exception("state is not part of the fsm: " + targetState.Fullname);
 
             _path.Clear();
@@ -307,9 +307,9 @@ namespace Utility.FSM
         public void MoveTo(State target_0, State target_1, object context = null)
         {
             if (inTransition) return;
-            if (_IsInValid(target_0))
+            if (_IsInvalid(target_0))
                 throw new Exception("state is not part of the fsm: " + target_0.Fullname);
-            if (_IsInValid(target_1))
+            if (_IsInvalid(target_1))
                 throw new Exception("state is not part of the fsm: " + target_1.Fullname);
 
             _path.Clear();
@@ -372,17 +372,17 @@ namespace Utility.FSM
         public void MoveToSibling(string targetStateName, bool reenterSelf, object context = null)
         {
             if (State == null) throw new Exception("Cannot do this while in null state");
-            var ss = State.GetSiblingState(targetStateName, true);
+            var siblingState = State.GetSiblingState(targetStateName, true);
             // Moving to the current state is a no-op unless reenterSelf, which exits first so the
             // move enters it again.
-            if (ss == State)
+            if (siblingState == State)
             {
                 if (reenterSelf)
                     ExitState(context);
                 else
                     return;
             }
-            MoveTo(ss, context);
+            MoveTo(siblingState, context);
         }
         public void EnterState(string stateName, object context = null)
         {
