@@ -156,8 +156,8 @@ namespace FairyGUI
         }
 
         // onKeyDown bubbling from the focused object (the last clicked one) up to Stage.onKeyDown,
-        // or Stage.onKeyDown alone when nothing has the focus. The host also presses the key in
-        // UnityEngine.Input for the code that polls it.
+        // or Stage.onKeyDown alone when nothing has the focus. The typed key command also presses
+        // the key in UnityEngine.Input for the code that polls it.
         public static void KeyDown(KeyCode key, bool ctrl, bool shift, bool alt)
         {
             var input = new InputEvent { keyCode = key, ctrl = ctrl, shift = shift, alt = alt, position = Stage.inst.touchPosition };

@@ -77,10 +77,10 @@ namespace UnityEngine
 
         public static void UnloadUnusedAssets() { }
 
-        // A reference held by a serialized field: an asset path.
         // The prefab being read; a reference written "./<child path>" points into it.
         static GameObject s_PrefabRoot;
 
+        // A reference held by a serialized field: an asset path.
         internal static Object LoadReference(string path, Type type)
         {
             if (string.IsNullOrEmpty(path)) return null;

@@ -6,7 +6,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Runs the program as it starts (Game.dll beside the tests) with typed commands, its data
-    /// folder a fresh temporary one unless given.
+    /// folder a fresh temporary one (DataDir), the same for every Run of this instance.
     /// </summary>
     public class GameProcess
     {

@@ -137,7 +137,7 @@ namespace TerrainSystem
             for (int i = tileGroups.Count - 1; i >= 0; i--)
             {
                 var tileGroupRef = tileGroups[i];
-                // Passes false so the pathfinder is rebuilt once at line 137 and not once per
+                // Passes false so the pathfinder is rebuilt once after the loop and not once per
                 // group.
                 RemoveTileGroup(tileGroupRef, false);
                 tileGroupRef.Despawn();

@@ -149,8 +149,9 @@ namespace UIPackage_Main
         
         private void OnRightClicked_Item(EventContext context)
         {
-            // Right-click cancels a pending equip; passing null is fine because
-            // OnItemClicked_EquipmentSlots never reads the context.
+            // With the building panel open, a right-click equips the selected item into that
+            // turret; passing null is fine because OnItemClicked_EquipmentSlots never reads the
+            // context.
             if (UI_Construction.m_UIPanel_Building.visible)
             {
                 UI_Construction.m_UIPanel_Building.OnItemClicked_EquipmentSlots(null);

@@ -29,8 +29,8 @@ namespace Utility.FSM
                 if (_script != value)
                 {
                     _script = value;
-                    // With a null script passed to the constructor, the setter still runs and
-                    // OnInit is called on null, which throws.
+                    // Assigning null over a set script calls OnInit on null, which throws; a null
+                    // first assignment, as from the constructor, is skipped by the check above.
                     _script.OnInit(this);
                 }
             }

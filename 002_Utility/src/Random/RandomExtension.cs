@@ -87,8 +87,7 @@ namespace Utility.Random
 				}
 			}
 
-			// Reached when the total is 0: the sample is 0 and no threshold is below... exceeds
-			// it.
+			// Reached when the total is 0: the sample is 0 and no threshold exceeds it.
 			return -1;
 		}
 
