@@ -123,9 +123,7 @@ namespace UIPackage_Main
 			// The tween starts from the displayed value, not the previous target, so a new hit
 			// mid-tween continues smoothly.
 			var oldValue = this._nowValue;
-			var newValue = nowValue;
-			var index = 0;
-			var tmpValue = newValue;
+			var tmpValue = nowValue;
 			for (int i = 0; i < this._maxHpList.Count; i++)
 			{
 				// Walks layers from 0 upward, removing full layers until the remainder fits; e.g.
@@ -136,8 +134,7 @@ namespace UIPackage_Main
 				}
 				else
 				{
-					index = i;
-					this._currentIndex = index;
+					this._currentIndex = i;
 					this._currentValue = tmpValue;
 					break;
 				}

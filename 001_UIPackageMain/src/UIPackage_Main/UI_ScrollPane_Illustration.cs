@@ -77,8 +77,7 @@ namespace UIPackage_Main
 
                 button.data = equipment;
                 // A listed but locked entry stays visible and disabled.
-                bool enabled = StatisticsManager.Get_PerEquipment_unlock(equipment);
-                button.enabled = enabled;
+                button.enabled = StatisticsManager.Get_PerEquipment_unlock(equipment);
 
                 // FairyGUI reuses list items and calls the renderer again on each refresh.
                 // Clearing first keeps exactly one handler per event instead of stacking
@@ -106,8 +105,7 @@ namespace UIPackage_Main
                 }
 
                 button.data = systemPlugin;
-                bool enabled = StatisticsManager.Get_PerSystemPlugin_unlock(systemPlugin);
-                button.enabled = enabled;
+                button.enabled = StatisticsManager.Get_PerSystemPlugin_unlock(systemPlugin);
 
                 button.onRollOver.Clear();
                 button.onRollOver.Add(OnRollOver_SystemPlugin);
@@ -130,8 +128,7 @@ namespace UIPackage_Main
 
             button.data = building;
             // Buildings and monsters are enabled by having been met rather than by an unlock flag.
-            bool enabled = StatisticsManager.Get_PerBuilding_hasMet(building);
-            button.enabled = enabled;
+            button.enabled = StatisticsManager.Get_PerBuilding_hasMet(building);
 
             button.onRollOver.Clear();
             button.onRollOver.Add(OnRollOver_Building);
@@ -153,8 +150,7 @@ namespace UIPackage_Main
             }
 
             button.data = monster;
-            bool enabled = StatisticsManager.Get_PerMonster_hasMet(monster);
-            button.enabled = enabled;
+            button.enabled = StatisticsManager.Get_PerMonster_hasMet(monster);
 
             button.onRollOver.Clear();
             button.onRollOver.Add(OnRollOver_Monster);

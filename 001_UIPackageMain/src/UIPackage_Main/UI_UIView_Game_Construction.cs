@@ -429,8 +429,8 @@ namespace UIPackage_Main
         {
             // There is no next supply setting at the top level. In that case the plain current
             // odds are shown instead of the difference.
-            var NextLevelSetting = Main.Game.GameSetting.GetSupplyLevelSetting(Game.Data.SupplyLevel + 1, Game.Context.GetValue(F_Game.Game_UseAdvanceSupplyTable).AsBool());
-            if (NextLevelSetting == null)
+            var nextLevelSetting = Main.Game.GameSetting.GetSupplyLevelSetting(Game.Data.SupplyLevel + 1, Game.Context.GetValue(F_Game.Game_UseAdvanceSupplyTable).AsBool());
+            if (nextLevelSetting == null)
             {
                 ShowSupplyWeight();
                 return;
@@ -440,7 +440,6 @@ namespace UIPackage_Main
             float NextWeightTotal = 0;
 
             var curLevelSetting = Main.Game.Data.SupplyLevelSetting;
-            var nextLevelSetting = NextLevelSetting;
             for (int i = 1; i <= 6; i++)
             {
                 weightTotal += curLevelSetting.GetWeight(i);

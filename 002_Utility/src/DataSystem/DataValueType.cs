@@ -111,8 +111,7 @@ namespace Utility.DataSystem
                 return false;
             }
 
-            var type = (DataValueType)obj;
-            return Equals(type);
+            return Equals((DataValueType)obj);
         }
 
         public override int GetHashCode()

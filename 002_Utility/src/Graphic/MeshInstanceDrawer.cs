@@ -122,12 +122,10 @@ namespace Utility.Graphic
 
         Matrix4x4[] GetArray(int batchIndex)
         {
-            Matrix4x4[] array = null;
             // Arrays are only allocated when a batch index is reached for the first time.
             if (matricesList.Count <= batchIndex)
             {
-                array = new Matrix4x4[BatchSize];
-                matricesList.Add(array);
+                matricesList.Add(new Matrix4x4[BatchSize]);
             }
             return matricesList[batchIndex];
         }
