@@ -52,8 +52,8 @@ namespace UIPackage_Main
 		private void OnCreate()
 		{
 			m_list.onClickItem.Add(OnClicked_Item);
-			// The same handler is added to the click event a second time; it runs once per
-			// registration.
+			// The same handler is added to the click event a second time; Add skips a handler
+			// already registered, so it still runs once per click.
 			m_list.onClickItem.Add(OnClicked_Item);
 			m_list.onRightClickItem.Add(OnClicked_Item);
 
