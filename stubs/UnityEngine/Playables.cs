@@ -228,7 +228,9 @@ namespace UnityEngine.Playables
         public static void Destroy<U>(this U playable) where U : struct, IPlayable
         {
             var node = Node(playable);
-            if (node != null) node.destroyed = true;
+            if (node == null) return;
+            node.destroyed = true;
+            node.graph.nodes.Remove(node);
         }
 
         public static void SetInputWeight<U>(this U playable, int inputIndex, float weight) where U : struct, IPlayable
