@@ -62,11 +62,11 @@ namespace SystemPluginSystem
 
         public void OnGain()
         {
-            // The event fires before LevelNumber_OnGain is set, so handlers and countdown checks
-            // run during it still see the previous gain level.
-            DataFieldContextEX_EventAction.InvokeEvent(Context, Fields.Events_SystemPlugin.SystemPlugin_OnGain);
-
+            // LevelNumber_OnGain is set before the event fires, so handlers and countdown checks
+            // run during it already see this gain level.
             LevelNumber_OnGain = Main.Game.Data.LevelNumber;
+
+            DataFieldContextEX_EventAction.InvokeEvent(Context, Fields.Events_SystemPlugin.SystemPlugin_OnGain);
         }
         public void Update()
         {

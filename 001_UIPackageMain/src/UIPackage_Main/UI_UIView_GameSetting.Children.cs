@@ -78,16 +78,15 @@ namespace UIPackage_Main
             // The display-mode box shares the resolution handler, because both choices go through
             // one SetResolution call.
             this.m_ComboBox_DisplayMode.onChanged.Add(OnResolutionChanged);
-            // Setting the index after the handler is added fires it, and that raises the timed
-            // revert popup at startup.
+            // Setting the index from code does not fire the handler, as only a user's pick raises
+            // onChanged, so no revert popup is shown at startup.
             this.m_ComboBox_DisplayMode.selectedIndex = System.Convert.ToInt32(CurrentIsFullScreen);
 
             var languageSettings = SettingCenter.GetSettings<LanguageSetting>();
             this.m_ComboBox_Language.items = languageSettings.Select(setting => setting.ShowName).ToArray();
             this.m_ComboBox_Language.values = languageSettings.Select(setting => setting.SettingName).ToArray();
             this.m_ComboBox_Language.onChanged.Add(OnLanguageChanged);
-            // The language value is set after its handler is added, so the saved language is
-            // applied again when the view is built.
+            // Setting the saved language from code shows it without firing its handler.
             this.m_ComboBox_Language.value = CurrentLanguage;
 
             // The labels must exist before TrySetResolution, which does nothing while they are
